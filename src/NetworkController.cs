@@ -457,7 +457,7 @@ public class NetworkController : SingletonMonoBehaviour<NetworkController>
     /// </summary>
     public UnityWebRequest ClansMembersGetClan(
         Action<Response.ClansMembersGetClanData> success,
-        Action<int, string> fail)
+        Action<int, string> fail = null)
     {
         var request = UnityWebRequest.Get(
             $"{SingletonScriptableObject<GameConfig>.Instance.apiUrl}clans/members/getClan?api_key={SingletonScriptableObject<GameConfig>.Instance.apiKey}&session_key={User.SessionKey}");
@@ -489,7 +489,7 @@ public class NetworkController : SingletonMonoBehaviour<NetworkController>
     /// </summary>
     public UnityWebRequest ClansMembersGetList(
         Action<Response.ClanMember[]> success,
-        Action<int, string> fail)
+        Action<int, string> fail = null)
     {
         var request = UnityWebRequest.Get(
             $"{SingletonScriptableObject<GameConfig>.Instance.apiUrl}clans/members/getList?api_key={SingletonScriptableObject<GameConfig>.Instance.apiKey}&session_key={User.SessionKey}");
@@ -559,7 +559,7 @@ public class NetworkController : SingletonMonoBehaviour<NetworkController>
     /// </summary>
     public UnityWebRequest ClansMembersGetClanGift(
     Action<int> success,
-    Action<int, string> fail)
+    Action<int, string> fail = null)
     {
         var request = UnityWebRequest.Get(
             $"{SingletonScriptableObject<GameConfig>.Instance.apiUrl}clans/members/getClanGift?api_key={SingletonScriptableObject<GameConfig>.Instance.apiKey}&session_key={User.SessionKey}");
@@ -692,7 +692,7 @@ public class NetworkController : SingletonMonoBehaviour<NetworkController>
     /// </summary>
     public UnityWebRequest ClansOwnerPretendersGetList(
         Action<Response.ClanMember[]> success,
-        Action<int, string> fail)
+        Action<int, string> fail = null)
     {
         var request = UnityWebRequest.Get(
             $"{SingletonScriptableObject<GameConfig>.Instance.apiUrl}clans/owner/pretenders/getList?api_key={SingletonScriptableObject<GameConfig>.Instance.apiKey}&session_key={User.SessionKey}");
@@ -995,7 +995,7 @@ public class NetworkController : SingletonMonoBehaviour<NetworkController>
     /// </summary>
     public UnityWebRequest GetCurrentEvent(
         Action<Response.Event> success,
-        Action<int, string> fail)
+        Action<int, string> fail = null)
     {
         var request = UnityWebRequest.Get($"{SingletonScriptableObject<GameConfig>.Instance.apiUrl}events/getCurrent?api_key={SingletonScriptableObject<GameConfig>.Instance.apiKey}&session_key={User.SessionKey}");
 		
@@ -1063,7 +1063,7 @@ public class NetworkController : SingletonMonoBehaviour<NetworkController>
         int score,
         int eventId,
         Action success,
-        Action<int, string> fail)
+        Action<int, string> fail = null)
     {
         var form = new WWWForm();
         form.AddField("session_key", User.SessionKey);
@@ -1129,7 +1129,7 @@ public class NetworkController : SingletonMonoBehaviour<NetworkController>
     /// </summary>
     public UnityWebRequest GetEventRewards(
         Action<Response.Reward[]> success,
-        Action<int, string> fail)
+        Action<int, string> fail = null)
     {
         var request = UnityWebRequest.Get($"{SingletonScriptableObject<GameConfig>.Instance.apiUrl}events/getRewards?api_key={SingletonScriptableObject<GameConfig>.Instance.apiKey}&session_key={User.SessionKey}");
 
@@ -1582,7 +1582,7 @@ public class NetworkController : SingletonMonoBehaviour<NetworkController>
     /// Current siege for the member's clan, read from data.siege.
     /// </summary>
     public UnityWebRequest ClansMembersSiegeGetCurrent(Action<Response.Siege> success, 
-        Action<int, string> fail)
+        Action<int, string> fail = null)
     {
         var request = UnityWebRequest.Get($"{SingletonScriptableObject<GameConfig>.Instance.apiUrl}clans/members/siege/getCurrent?api_key={SingletonScriptableObject<GameConfig>.Instance.apiKey}&session_key={User.SessionKey}");
 
@@ -1677,7 +1677,7 @@ public class NetworkController : SingletonMonoBehaviour<NetworkController>
     /// Result of the member's siege, passed on as the whole data object.
     /// </summary>
     public UnityWebRequest ClansMembersSiegeGetResult(Action<Response.SiegeResultData> success, 
-        Action<int, string> fail)
+        Action<int, string> fail = null)
     {
         var request = UnityWebRequest.Get($"{SingletonScriptableObject<GameConfig>.Instance.apiUrl}clans/members/siege/getResult?api_key={SingletonScriptableObject<GameConfig>.Instance.apiKey}&session_key={User.SessionKey}");
 
@@ -1994,7 +1994,7 @@ public class NetworkController : SingletonMonoBehaviour<NetworkController>
     public UnityWebRequest SetHighStage(
         int stage,
         Action success,
-        Action<int, string> fail)
+        Action<int, string> fail = null)
     {
         var form = new WWWForm();
         form.AddField("session_key", User.SessionKey);
@@ -2031,7 +2031,7 @@ public class NetworkController : SingletonMonoBehaviour<NetworkController>
         int injection,
         int speed,
         Action success,
-        Action<int, string> fail)
+        Action<int, string> fail = null)
     {
         var form = new WWWForm();
         form.AddField("session_key", User.SessionKey);
@@ -2067,7 +2067,7 @@ public class NetworkController : SingletonMonoBehaviour<NetworkController>
 	/// </summary>
 	public UnityWebRequest GetCheatUser(
         Action<bool> success,
-        Action<int, string> fail)
+        Action<int, string> fail = null)
     {
         var request = UnityWebRequest.Get($"{SingletonScriptableObject<GameConfig>.Instance.apiUrl}users/getCheat?api_key={SingletonScriptableObject<GameConfig>.Instance.apiKey}&session_key={User.SessionKey}");
 
@@ -2098,8 +2098,8 @@ public class NetworkController : SingletonMonoBehaviour<NetworkController>
     /// </summary>
     public UnityWebRequest SetProgress(
         Progress progress,
-        Action success,
-        Action<int, string> fail)
+        Action success = null,
+        Action<int, string> fail = null)
     {
         var form = new WWWForm();
         form.AddField("session_key", User.SessionKey);

@@ -65,7 +65,7 @@ public class SiegeController : SingletonMonoBehaviour<SiegeController>
 
 		UpdateEverySecond();
 
-		AudioManager.Instance.PlayMusic("Music/Main");
+		AudioManager.Instance.PlayMusic("Music/Main", true);
 	}
 
 	void OnEnable()

@@ -268,7 +268,7 @@ public class TutorialController : SingletonMonoBehaviour<TutorialController>
 		case 3:
 			// Waits for a regular enemy before showing the weak point, since the weak-point
 			// generator is used on the current enemy.
-			while(DataCenter.Instance.CurrentEnemy.EnemyType != EnemyType.Regular)
+			while(DataCenter.Instance.CurrentEnemy.EnemyType != E_EnemyType.Normal)
 			{
 				yield return null;
 			}

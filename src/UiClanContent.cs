@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Response;
+using static Response;
 
 /// <summary>
 /// Guild screen with three mutually exclusive panels (overview, leader controls, leadership

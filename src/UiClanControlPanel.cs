@@ -1,5 +1,5 @@
 using System;
-using Response;
+using static Response;
 using UnityEngine;
 using UnityEngine.UI;
 

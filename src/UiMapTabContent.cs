@@ -1,4 +1,4 @@
-using Response;
+using static Response;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -14,7 +14,7 @@ public class UiMapTabContent : UiTabContent
     [SerializeField]
     private UiMapItem[] uiMapItems;
 
-    private Building[] buildings;
+    private Response.Building[] buildings;
 
     protected override void Init()
     {
@@ -95,7 +95,7 @@ public class UiMapTabContent : UiTabContent
         }
     }
 
-    private void SetData(Building[] buildings)
+    private void SetData(Response.Building[] buildings)
     {
         this.buildings = buildings;
         var siege = SingletonResources<DataCenter>.Instance.SiegeManager.Siege;

@@ -1,0 +1,9 @@
+public enum E_AttackType
+{
+    Normal,
+    Critical,
+    WeakPoint,
+    Supporters,
+    Turret,
+    ActiveSkill
+}

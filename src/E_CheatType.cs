@@ -1,0 +1,6 @@
+public enum E_CheatType
+{
+    ObscuredCheat,
+    Injection,
+    SpeedHack
+}

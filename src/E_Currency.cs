@@ -1,0 +1,10 @@
+public enum E_Currency
+{
+    Gold,
+    Crystal,
+    Fragment,
+    Like,
+    EventPoint,
+    Real,
+    Ads
+}

@@ -1,0 +1,21 @@
+public enum E_EffectType
+{
+    AllDamage,
+    TapDamage,
+    TotalDPS,
+    SupportersDamage,
+    SupporterDamage,
+    BossDamage,
+    CriticalChance,
+    CriticalDamage,
+    GoldAmount,
+    BossGoldAmount,
+    ChestGoldAmount,
+    FragmentAmount,
+    BossLife,
+    StageMonster,
+    UpgradeCost,
+    WeakPoint,
+    WeakPointDamage,
+    ActiveSkill
+}

@@ -1,0 +1,6 @@
+public enum E_EnemyStatus
+{
+    Alive,
+    Dead,
+    Transit
+}

@@ -1,0 +1,6 @@
+public enum E_EnemyType
+{
+    Normal,
+    Boss,
+    Chest
+}

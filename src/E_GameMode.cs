@@ -1,0 +1,6 @@
+public enum E_GameMode
+{
+    Normal,
+    Dungeon,
+    Siege
+}

@@ -1,0 +1,6 @@
+public enum E_SkinType
+{
+    Head,
+    Body,
+    Weapon
+}

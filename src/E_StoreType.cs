@@ -1,0 +1,4 @@
+public enum E_StoreType
+{
+    GOOGLE_PLAY
+}

@@ -1,0 +1,191 @@
+// The builders of the game's scenes: each creates the root objects the code expects in that scene,
+// and by hand only what a blank can't be (array lengths the code indexes, prefabs that must carry a
+// component, animation events, speeds).
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Start
+{
+    public static class Scenes
+    {
+        static bool registered;
+
+        public static void Register()
+        {
+            if (registered)
+                return;
+            registered = true;
+
+            Builder.Clips("Window", () => new[]
+            {
+                Builder.Clip("ShowAnimation", 0.2f, "OnEndShowAnimation"),
+                Builder.Clip("HideAnimation", 0.2f, "OnEndHideAnimation"),
+            });
+            Builder.Length("ComicsController.slides", 3);
+            Builder.Clips("Slide", () => new[] { Builder.Clip("ShowAnimation", 0.5f, "OnEndShowAnimation") });
+
+            Builder.Clips("UiLocationTransit", () => new[]
+            {
+                Builder.Clip("InAnimation", 0.3f, "OnEndInAnimation"),
+                Builder.Clip("OutAnimation", 0.3f, "OnEndOutAnimation"),
+            });
+            Builder.Clips("UiChest", () => new[]
+            {
+                Builder.Clip("DropAnimation", 1f, "OnEndDropAnimation@0.4", "OnStartParticle@0.5", "OnEndOpenAnimation"),
+                Builder.Clip("OpenAnimation", 0.5f, "OnStartParticle@0.1", "OnEndOpenAnimation"),
+            });
+            Builder.Clips("TutorialController", () => new[]
+            {
+                Builder.Clip("ShowAnimation", 0.3f, "OnEndShowAnimation"),
+                Builder.Clip("HideAnimation", 0.3f, "OnEndHideAnimation"),
+            });
+            Builder.Length("InterfaceController.activeSkillViews", 8);
+            Builder.Length("NoticeController.noticIcons", 6);
+            Builder.Length("DropController.currencyIconSprites", 4);
+            Builder.Length("UiMultiButton.buyButtons", 2);
+            Builder.Length("UiMultiButton.buyButtonTexts", 2);
+            Builder.Length("UiSupporterCell.passiveSkillImages", 7);
+            Builder.Companions("UiScrollTable", typeof(ScrollRect));
+            Builder.Companions("LocalizedText", typeof(Text));
+            Builder.Companions("LocalizedImage", typeof(Image));
+
+            SceneManager.RegisterBuilder("Scenes/MainScene", () => Builder.Scene(MainScene));
+            SceneManager.RegisterBuilder("Scenes/GameScene", () => Builder.Scene(GameScene));
+            SceneManager.RegisterBuilder("Scenes/LoadingScene", () => Builder.Scene(LoadingScene));
+            SceneManager.RegisterBuilder("Scenes/ComicsScene", () => Builder.Scene(ComicsScene));
+        }
+
+        static Camera MainCamera()
+        {
+            var camera = Builder.Root<Camera>("Main Camera");
+            camera.tag = "MainCamera";
+            camera.transform.position = new Vector3(0, 0, -10);
+            return camera;
+        }
+
+        /// <summary>The camera with its CameraController, the event system and the ground (layer
+        /// 10) that drops land on, below the enemy.</summary>
+        static void Stage()
+        {
+            var camera = MainCamera();
+            var cameraController = Builder.Add<CameraController>(camera.gameObject);
+            cameraController.currCamera = camera;
+            Builder.Root<EventSystem>();
+            var ground = Builder.Root<BoxCollider2D>("Ground");
+            ground.gameObject.layer = 10;
+            ground.size = new Vector2(20f, 1f);
+            ground.transform.position = SingletonScriptableObject<GameConfig>.Instance.enemyPosition + new Vector3(0f, -1f, 0f);
+        }
+
+        /// <summary>A tab group of the given pages; the pages read their scroll view with
+        /// GetComponent.</summary>
+        static UiTabs Tabs<TButton>(Component parent, string name, int defaultIndex, params Type[] pages) where TButton : UiTabButton
+        {
+            var tabs = Builder.Child<UiTabs>(parent, name);
+            var buttons = new UiTabButton[pages.Length];
+            var contents = new UiTabContent[pages.Length];
+            for (int i = 0; i < pages.Length; i++)
+            {
+                buttons[i] = Builder.Child<TButton>(tabs, typeof(TButton).Name + "_" + i);
+                var go = new GameObject(pages[i].Name);
+                go.transform.SetParent(tabs.transform, false);
+                contents[i] = (UiTabContent)typeof(Builder).GetMethod("Add").MakeGenericMethod(pages[i]).Invoke(null, new object[] { go });
+                if (go.GetComponent<ScrollRect>() == null)
+                    go.AddComponent<ScrollRect>();
+            }
+            Builder.Set(tabs, "uiTabButtons", buttons);
+            Builder.Set(tabs, "uiTabContents", contents);
+            Builder.Set(tabs, "defaultActiveTabIndex", defaultIndex);
+            return tabs;
+        }
+
+        /// <summary>An inscription: shown once, then back to the pool by its animation event.</summary>
+        static GameObject Inscription(string name)
+        {
+            var prefab = Builder.Prefab(name, typeof(Animator), typeof(AnimationHelper));
+            var animator = prefab.GetComponent<Animator>();
+            animator.clips = new[] { Builder.Clip("ShowAnimation", 1.5f, "ToTrash") };
+            animator.defaultState = "ShowAnimation";
+            return prefab;
+        }
+
+        static GameObject TextFlyPrefab(string name)
+        {
+            return Builder.Prefab(name, typeof(TextFly));
+        }
+
+        /// <summary>The scene's WindowManager with one window of each type.</summary>
+        static WindowManager Windows(params Type[] windowTypes)
+        {
+            var manager = Builder.Root<WindowManager>();
+            foreach (var type in windowTypes)
+                typeof(Builder).GetMethod("Child").MakeGenericMethod(type).Invoke(null, new object[] { manager, type.Name, false });
+            return manager;
+        }
+
+        static void MainScene()
+        {
+            MainCamera();
+            Builder.Root<MainController>();
+            var sceneController = Builder.Root<SceneController>();
+            var preloader = Builder.Child<UiPreloader>(sceneController, "Preloader");
+            Builder.Set(preloader, "speed", 2f);
+            Builder.Set(preloader, "inColor", Color.black);
+            Builder.Set(preloader, "outColor", Color.clear);
+        }
+
+        static Type[] AllWindows()
+        {
+            return typeof(Window).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(Window))).OrderBy(t => t.Name).ToArray();
+        }
+
+        static void GameScene()
+        {
+            Stage();
+            Builder.Root<InputController>();
+            Builder.Root<InputTrail>();
+            Builder.Root<WeakPointGenerator>();
+
+            var game = Builder.Root<GameController>();
+            Builder.Set(game, "bulletPrefab", Builder.Prefab("Bullet", typeof(Bullet)));
+            Builder.Set(game, "bossInscriptionPrefab", Inscription("BossInscription"));
+            Builder.Set(game, "victoryInscriptionPrefab", Inscription("VictoryInscription"));
+            Builder.Set(game, "fallInscriptionPrefab", Inscription("FallInscription"));
+
+            var ui = Builder.Root<InterfaceController>();
+            Builder.Set(ui, "menuTabs", Tabs<UiMenuTabButton>(ui, "MenuTabs", 1, typeof(UiSupportersTabContent), typeof(UiHeroTabContent), typeof(UiArtifactsTabContent)));
+            Builder.Set(ui, "digitFlyPrefab", TextFlyPrefab("DigitFly"));
+            Builder.Set(ui, "textFlyPrefab", TextFlyPrefab("TextFly"));
+
+            Builder.Root<NoticeController>();
+            var drops = Builder.Root<DropController>();
+            var drop = Builder.Prefab("Drop", typeof(Drop), typeof(CircleCollider2D), typeof(Rigidbody2D));
+            drop.tag = Drop.TAG;
+            drop.GetComponent<CircleCollider2D>().radius = 0.3f;
+            drop.GetComponent<Rigidbody2D>().mass = 0.02f;
+            Builder.Set(drops, "dropPrefab", drop);
+
+            Builder.Root<TutorialController>();
+            Builder.Root<NotificationController>();
+            Windows(AllWindows());
+        }
+
+        static void LoadingScene()
+        {
+            MainCamera();
+            Builder.Root<LoadingControlller>();
+            Windows(typeof(MessageWindow), typeof(LoadingWindow));
+        }
+
+        static void ComicsScene()
+        {
+            MainCamera();
+            Builder.Root<ComicsController>();
+            Windows(typeof(MessageWindow), typeof(LoadingWindow));
+        }
+    }
+}

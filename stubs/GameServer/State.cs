@@ -1,0 +1,245 @@
+// Stand-in of the game's server: the in-memory state (users and sessions, gifts, transactions,
+// chat, clans, buildings, sieges, events) and the lookups the endpoint files share.
+using System;
+using System.Collections.Generic;
+using System.Security.Cryptography;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+    sealed class UserRec
+    {
+        public int Id;
+        public string Name;
+        public long SocialId;          // 0 = no VK account tied
+        public string SocialToken;
+        public int StageHigh;
+        public int CheatObscured, CheatInjection, CheatSpeed;
+        public bool CheatMarked;
+        public JToken Progress;
+        public int OnlineLastTime;     // unix seconds of the last request
+        public int ClanId;             // 0 = none
+        public int PretenderClanId;    // clan applied to, 0 = none
+        public long Contributed;       // rubies given to the current clan
+        public List<int> ClanGifts = new List<int>();   // pending clan_gift_type values
+        public HashSet<long> Invited = new HashSet<long>();
+        public int ChatSecond;                           // last_update_time of the last chat reply
+        public HashSet<long> ChatSeen = new HashSet<long>(); // messages of that second already sent
+    }
+
+    sealed class GiftRec
+    {
+        public int Id, UserId, GiftType, Currency, Value;
+        public bool Used;
+    }
+
+    sealed class MessageRec
+    {
+        public long Id;
+        public int Type;               // E_ChatType: 0 World, 1 Clan, 2 Private
+        public int FromId, ToId, ClanId, ColorId, Time;
+        public string FromName, ToName, Text;
+    }
+
+    sealed class ClanRec
+    {
+        public int Id;
+        public string Name, Description = "", Message = "";
+        public int ColorId, Level = 1, OwnerId, BuildingId;
+        public bool IsOpen = true;
+        public long TotalRubies;
+        public List<int> Members = new List<int>();
+        public List<int> Pretenders = new List<int>();
+        public HashSet<int> Colors = new HashSet<int> { 0 };
+    }
+
+    sealed class ClanSnapshot
+    {
+        public int Id, ColorId;
+        public string Name;
+    }
+
+    sealed class BuildingRec
+    {
+        public int Id, Cost, OwnerClanId;
+        public double Hp;
+        public List<ClanSnapshot> History = new List<ClanSnapshot>();  // past owners, newest first
+    }
+
+    sealed class SiegeRec
+    {
+        public SiegeSchedule S;
+        public List<int> JoinOrder = new List<int>();                     // clan ids
+        public Dictionary<int, int> Joins = new Dictionary<int, int>();   // clan -> building
+        public Dictionary<int, Dictionary<int, double>> Damage = new Dictionary<int, Dictionary<int, double>>(); // clan -> user -> damage
+        public Dictionary<int, int> AttacksUsed = new Dictionary<int, int>(); // user -> attacks
+        public bool Settled;
+    }
+
+    sealed class SiegeResultRec
+    {
+        public int UserId, SiegeId, BuildingId, RewardType;   // E_SiegeRewardType: 0 Winner, 1 Participant
+        public bool Got;
+    }
+
+    sealed class EventRec
+    {
+        public EventSchedule S;
+        public Dictionary<int, int> Scores = new Dictionary<int, int>();      // member -> score
+        public Dictionary<int, long> ScoreOrder = new Dictionary<int, long>(); // when the score was reached
+        public HashSet<int> Rewarded = new HashSet<int>();
+    }
+
+    public sealed partial class Server
+    {
+        readonly Dictionary<int, UserRec> users = new Dictionary<int, UserRec>();
+        readonly Dictionary<string, int> sessions = new Dictionary<string, int>();
+        readonly Dictionary<string, long> tokenAccounts = new Dictionary<string, long>(); // unlisted tokens
+        readonly HashSet<string> expiredTokens = new HashSet<string>();
+        readonly HashSet<long> invitesRewarded = new HashSet<long>();
+        readonly List<GiftRec> gifts = new List<GiftRec>();
+        readonly Dictionary<string, int> transactions = new Dictionary<string, int>();
+        readonly List<MessageRec> messages = new List<MessageRec>();
+        readonly Dictionary<int, ClanRec> clans = new Dictionary<int, ClanRec>();
+        readonly List<BuildingRec> buildings = new List<BuildingRec>();
+        readonly List<SiegeRec> sieges = new List<SiegeRec>();
+        readonly List<SiegeResultRec> siegeResults = new List<SiegeResultRec>();
+        readonly List<EventRec> events = new List<EventRec>();
+        int nextUserId = 1, nextGiftId = 1, nextClanId = 1;
+        long nextMessageId = 1, nextAccountId = 100000, scoreCounter;
+
+        void InitState()
+        {
+            for (int i = 0; i < Settings.Buildings.Count; i++)
+                buildings.Add(new BuildingRec { Id = i + 1, Hp = Settings.Buildings[i].hp, Cost = Settings.Buildings[i].cost });
+            foreach (var e in Settings.Events)
+                AddEventRec(e);
+            foreach (var s in Settings.Sieges)
+                AddSiegeRec(s);
+        }
+
+        int AddEventRec(EventSchedule schedule)
+        {
+            if (schedule.Id <= 0)
+            {
+                int max = 0;
+                foreach (var e in events)
+                    max = Math.Max(max, e.S.Id);
+                schedule.Id = max + 1;
+            }
+            if (events.Exists(e => e.S.Id == schedule.Id))
+                throw new ArgumentException("event id " + schedule.Id + " is taken");
+            events.Add(new EventRec { S = schedule });
+            return schedule.Id;
+        }
+
+        int AddSiegeRec(SiegeSchedule schedule)
+        {
+            if (schedule.Id <= 0)
+            {
+                int max = 0;
+                foreach (var s in sieges)
+                    max = Math.Max(max, s.S.Id);
+                schedule.Id = max + 1;
+            }
+            if (sieges.Exists(s => s.S.Id == schedule.Id))
+                throw new ArgumentException("siege id " + schedule.Id + " is taken");
+            sieges.Add(new SiegeRec { S = schedule });
+            return schedule.Id;
+        }
+
+        UserRec NewUser()
+        {
+            var user = new UserRec { Id = nextUserId++ };
+            user.Name = "Player " + user.Id;
+            users[user.Id] = user;
+            return user;
+        }
+
+        string NewSession(UserRec user)
+        {
+            string key = Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLowerInvariant();
+            sessions[key] = user.Id;
+            return key;
+        }
+
+        UserRec SessionUser(string key)
+        {
+            int id;
+            if (string.IsNullOrEmpty(key) || !sessions.TryGetValue(key, out id))
+                throw new ApiError(403, "no session");
+            var user = users[id];
+            user.OnlineLastTime = Unix(Now());
+            return user;
+        }
+
+        UserRec FindUser(int id)
+        {
+            UserRec user;
+            if (!users.TryGetValue(id, out user))
+                throw new ApiError(404, "no user " + id);
+            return user;
+        }
+
+        int GiveGift(int userId, int giftType, int currency, int value)
+        {
+            var gift = new GiftRec { Id = nextGiftId++, UserId = userId, GiftType = giftType, Currency = currency, Value = value };
+            gifts.Add(gift);
+            return gift.Id;
+        }
+
+        /// <summary>The VK account a token signs in; 410 when the token has expired.</summary>
+        (long id, string name) Account(string token)
+        {
+            if (expiredTokens.Contains(token))
+                throw new ApiError(410, "social token expired");
+            (long id, string name) account;
+            if (Settings.SocialAccounts.TryGetValue(token, out account))
+                return account;
+            long id;
+            if (!tokenAccounts.TryGetValue(token, out id))
+                tokenAccounts[token] = id = nextAccountId++;
+            return (id, "VK user " + id);
+        }
+
+        UserRec UserBySocial(long socialId)
+        {
+            foreach (var user in users.Values)
+                if (user.SocialId == socialId)
+                    return user;
+            return null;
+        }
+
+        ClanRec FindClan(int id)
+        {
+            ClanRec clan;
+            if (!clans.TryGetValue(id, out clan))
+                throw new ApiError(404, "no clan " + id);
+            return clan;
+        }
+
+        /// <summary>The caller's clan; 403 when the caller is in none.</summary>
+        ClanRec MyClan(UserRec user)
+        {
+            if (user.ClanId == 0)
+                throw new ApiError(403, "not in a clan");
+            return clans[user.ClanId];
+        }
+
+        /// <summary>The caller's clan when the caller owns it; 403 otherwise.</summary>
+        ClanRec OwnedClan(UserRec user)
+        {
+            var clan = MyClan(user);
+            if (clan.OwnerId != user.Id)
+                throw new ApiError(403, "not the clan owner");
+            return clan;
+        }
+
+        BuildingRec FindBuilding(int id)
+        {
+            if (id < 1 || id > buildings.Count)
+                throw new ApiError(404, "no building " + id);
+            return buildings[id - 1];
+        }
+    }
+}
