@@ -128,9 +128,11 @@ public class LoadingControlller : MonoBehaviour
         string[] currList = curr.Split('.');
         for (int index = 0; index < minList.Length; index += 1)
         {
-            if (currList[index] != minList[index])
+            // A part the current version does not have counts as 0, so "1.2" meets "1.2.0".
+            string currPart = index < currList.Length ? currList[index] : "0";
+            if (currPart != minList[index])
             {
-                if (int.Parse(currList[index]) > int.Parse(minList[index]))
+                if (int.Parse(currPart) > int.Parse(minList[index]))
                 {
                     return true;
                 }

@@ -123,7 +123,7 @@ namespace Start
         {
             var manager = Builder.Root<WindowManager>();
             foreach (var type in windowTypes)
-                typeof(Builder).GetMethod("Child").MakeGenericMethod(type).Invoke(null, new object[] { manager, type.Name, false });
+                typeof(Builder).GetMethod("Child").MakeGenericMethod(type).Invoke(null, new object[] { manager, type.Name, false, true });
             return manager;
         }
 
@@ -136,6 +136,7 @@ namespace Start
             Builder.Set(preloader, "speed", 2f);
             Builder.Set(preloader, "inColor", Color.black);
             Builder.Set(preloader, "outColor", Color.clear);
+            Builder.Set(sceneController, "preloader", preloader);
         }
 
         static Type[] AllWindows()

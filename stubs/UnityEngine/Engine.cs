@@ -518,6 +518,8 @@ namespace UnityEngine
                     Stop();
                     return;
                 }
+                if (done)
+                    return;
                 if (!more)
                 {
                     stack.Pop();

@@ -222,7 +222,7 @@ namespace UnityEngine
             }
             if (Serialization.IsPlainClass(value.GetType()))
             {
-                var copy = Activator.CreateInstance(value.GetType(), true);
+                var copy = Serialization.New(value.GetType());
                 CopyFields(value, copy, map);
                 return copy;
             }
@@ -283,7 +283,16 @@ namespace UnityEngine
                 return true;
             if (t.Assembly == typeof(Object).Assembly && t.IsValueType)
                 return true;
-            return IsPlainClass(t) || t.IsValueType && t.IsSerializable;
+            return IsPlainClass(t) || t.IsSerializable;
+        }
+
+        /// <summary>A new object as Unity's serializer makes it: by its parameterless constructor,
+        /// or without running a constructor when it has none.</summary>
+        public static object New(Type t)
+        {
+            if (t.IsValueType || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                return Activator.CreateInstance(t, true);
+            return System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
         }
 
         public static bool IsPlainClass(Type t)

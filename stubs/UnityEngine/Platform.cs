@@ -150,14 +150,19 @@ namespace UnityEngine
 
     public static class Debug
     {
-        /// <summary>Stand-in only: where enabled log lines go (none by default).</summary>
+        /// <summary>Stand-in only: where enabled log lines go (none by default; UNITY_LOG=1 sends
+        /// every line to standard error, even when the game turned logging off).</summary>
         public static TextWriter Output;
+
+        static readonly bool forced = Environment.GetEnvironmentVariable("UNITY_LOG") == "1";
 
         public static ILogger unityLogger { get; } = new Logger();
 
         static void Write(string level, object message)
         {
-            if (unityLogger.logEnabled && Output != null)
+            if (forced)
+                Console.Error.WriteLine(level + message);
+            else if (unityLogger.logEnabled && Output != null)
                 Output.WriteLine(level + message);
         }
 

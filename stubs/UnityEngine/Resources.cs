@@ -92,8 +92,8 @@ namespace UnityEngine
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
             if (reader.TokenType == JsonToken.Null)
-                return Activator.CreateInstance(objectType, true);
-            var value = Activator.CreateInstance(objectType, true);
+                return Serialization.New(objectType);
+            var value = Serialization.New(objectType);
             serializer.Populate(reader, value);
             return value;
         }
@@ -305,7 +305,7 @@ namespace UnityEngine
             }
             if (Serialization.IsPlainClass(type) && token is JObject plain)
             {
-                var obj = Activator.CreateInstance(type, true);
+                var obj = Serialization.New(type);
                 Populate(obj, plain, owner);
                 return obj;
             }
