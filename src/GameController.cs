@@ -1404,6 +1404,10 @@ public class GameController : MonoBehaviour {
     if (count > value) {
       count = (int)value;
     }
+    // Nothing to drop: no pieces, and no division by a count of 0.
+    if (count == 0) {
+      return;
+    }
     // Crystals are split the same way as gold, as whole numbers. For example, 25 crystals in 10
     // pieces give first = 5 and pieceValue = 2.
     long first = value % count;
@@ -1425,6 +1429,9 @@ public class GameController : MonoBehaviour {
     if (count > value) {
       count = (int)value;
     }
+    if (count == 0) {
+      return;
+    }
     // Fragments are split with the same remainder rule as crystals. For example, 37 in 10 pieces
     // gives 3 each plus a remainder of 7.
     long first = value % count;
@@ -1445,6 +1452,9 @@ public class GameController : MonoBehaviour {
 
     if (count > value) {
       count = value;
+    }
+    if (count == 0) {
+      return;
     }
     // Likes default to one piece. For example, a value of 5 with count 1 gives first = 0 and
     // pieceValue = 5.

@@ -1,5 +1,5 @@
 // The start: builds the game's scenes on the engine stand-in and runs them. One command a line:
-// Class.Method [args] (a click calls that handler), tap X Y, wait SECONDS, key NAME, pause,
+// Class.Method [args] (a click calls that handler), tap X Y, swipe X1 Y1 X2 Y2, wait SECONDS, key NAME, pause,
 // resume, quit. After each line it prints what the screen shows.
 using System;
 

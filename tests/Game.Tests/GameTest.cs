@@ -55,6 +55,47 @@ namespace Game.Tests
             get { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().path; }
         }
 
+        /// <summary>Starts the game and plays on to the game scene, with the comic seen and, unless
+        /// asked, the tutorial done; returns when the first enemy stands.</summary>
+        protected void EnterGame(bool tutorialDone = true)
+        {
+            ComicsController.IsComplete = true;
+            if (tutorialDone)
+                TutorialController.IsComplete = true;
+            host.Start();
+            WaitUntil(() => ActiveScene == "Scenes/GameScene" && GameController.Instance != null
+                && DataCenter.Instance.CurrentEnemy != null && DataCenter.Instance.CurrentEnemy.EnemyStatus == E_EnemyStatus.Alive, 20f);
+        }
+
+        /// <summary>Reloads the game scene under the preloader, as the game does.</summary>
+        protected void ReloadGame()
+        {
+            SceneController.Instance.LoadScene("Scenes/GameScene");
+            WaitUntil(() => SceneController.Instance.CurrScenePath == "Scenes/GameScene" && !SceneController.Instance.Preloader.IsActive()
+                && DataCenter.Instance.CurrentEnemy != null && DataCenter.Instance.CurrentEnemy.EnemyStatus == E_EnemyStatus.Alive, 10f);
+        }
+
+        /// <summary>Sets the hero's level (test set-up) and updates the damage.</summary>
+        protected static void HeroLevel(int level)
+        {
+            DataCenter.Instance.HeroData.Level = level;
+            DataCenter.Instance.UpdateData(E_EffectType.TapDamage);
+        }
+
+        protected static Enemy Enemy
+        {
+            get { return DataCenter.Instance.CurrentEnemy; }
+        }
+
+        /// <summary>Taps the enemy until it dies (at most the given taps).</summary>
+        protected void TapUntilDead(int taps = 200)
+        {
+            var enemy = Enemy;
+            var position = SingletonScriptableObject<GameConfig>.Instance.enemyPosition;
+            for (int i = 0; i < taps && enemy.EnemyStatus == E_EnemyStatus.Alive; i++)
+                host.Tap(position.x, position.y);
+        }
+
         protected string Do(string line)
         {
             var output = new StringWriter();

@@ -1,6 +1,6 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing), the billing service. Initialize hands the
 // listener a store with the products the game configured, priced from the stand-in's catalogue
-// (FakeStore.Prices). Every purchase answers unpaid (PaymentDeclined) unless a test's own call,
+// (FakeStore.Prices, read from catalog.json beside the program, as the store's console sets them). Every purchase answers unpaid (PaymentDeclined) unless a test's own call,
 // FakeStore.ApproveNextPurchase, let the next one pay. Restoring answers true with nothing
 // restored. Callbacks arrive at the next frame, as the platform's would.
 using System;
@@ -158,6 +158,17 @@ namespace UnityEngine.Purchasing
         /// setting). A product missing from it is not sold.</summary>
         public static readonly Dictionary<string, decimal> Prices = new Dictionary<string, decimal>();
         public static string Currency = "USD";
+
+        static FakeStore()
+        {
+            var file = System.IO.Path.Combine(AppContext.BaseDirectory, "catalog.json");
+            if (!System.IO.File.Exists(file))
+                return;
+            var catalog = Newtonsoft.Json.Linq.JObject.Parse(System.IO.File.ReadAllText(file));
+            Currency = (string)catalog["currency"];
+            foreach (var pair in (Newtonsoft.Json.Linq.JObject)catalog["prices"])
+                Prices[pair.Key] = (decimal)pair.Value;
+        }
 
         static int approved;
         static int nextTransaction = 1;
