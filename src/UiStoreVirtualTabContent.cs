@@ -19,14 +19,14 @@ public class UiStoreVirtualTabContent : UiTabContent
 	void OnEnable()
 	{
 		GameController.onCrystalsChanged += OnCrystalsChanged;
-		ActiveSkillManager.onUseActiveSkill += OnUseActiveSkill;
+		GameController.onUseActiveSkill += OnUseActiveSkill;
 		AdsController.onVideoAvailableChanged += OnChangeVideoAvailability;
 	}
 
 	void OnDisable()
 	{
 		GameController.onCrystalsChanged -= OnCrystalsChanged;
-		ActiveSkillManager.onUseActiveSkill -= OnUseActiveSkill;
+		GameController.onUseActiveSkill -= OnUseActiveSkill;
 		AdsController.onVideoAvailableChanged -= OnChangeVideoAvailability;
 	}
 

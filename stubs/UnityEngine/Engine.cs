@@ -366,6 +366,7 @@ namespace UnityEngine
             pendingOperations.Clear();
             Exceptions.Clear();
             Time.Reset();
+            Resources.UnloadAll();
             SceneManagement.SceneManager.Reset();
         }
     }

@@ -136,6 +136,22 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>The end of the player: every loaded asset is gone, so the next load reads the
+        /// data again.</summary>
+        internal static void UnloadAll()
+        {
+            lock (cache)
+            {
+                foreach (var asset in cache.Values)
+                {
+                    asset.destroyed = true;
+                    if (asset is Component c)
+                        c.gameObject.destroyed = true;
+                }
+                cache.Clear();
+            }
+        }
+
         public static AsyncOperation UnloadUnusedAssets()
         {
             var op = new AsyncOperation();

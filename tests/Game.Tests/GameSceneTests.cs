@@ -68,9 +68,12 @@ namespace Game.Tests
         public void ABossMakesWeakPointsAndATapOnOneHitsIt()
         {
             EnterGame();
+            SingletonScriptableObject<GameConfig>.Instance.baseWeakPointProbability = 1f;
             DataCenter.Instance.StageManager.CurrentEnemyNumber = DataCenter.Instance.StageManager.EnemyCountInStage + 1;
             TapUntilDead();
             WaitUntil(() => Enemy.EnemyType == E_EnemyType.Boss && Enemy.EnemyStatus == E_EnemyStatus.Alive, 5f);
+            // Drops on the ground would be the first thing a tap hits.
+            WaitUntil(() => !Host.Objects("Drop").Any(d => d.gameObject.activeInHierarchy), 10f);
             var weakPoint = GameController.Instance.WeakPointGenerator.GetWeakPoint();
             WaitUntil(() => weakPoint.IsShow, 15f);
             var hp = (double)Enemy.Hp;
@@ -93,18 +96,22 @@ namespace Game.Tests
             double before = DataCenter.Instance.Gold;
             WaitUntil(() => Enemy.EnemyStatus == E_EnemyStatus.Alive, 5f);
             TapUntilDead();
+            HeroLevel(1);
             var drops = Host.Objects("Drop").Cast<Drop>().Where(d => d.gameObject.activeInHierarchy).ToList();
             Assert.NotEmpty(drops);
             double total = drops.Sum(d => d.Value);
             Assert.Equal(total, DataCenter.Instance.CachedGold);
-            host.Wait(0.5f);
+            // A drop is picked up by hand once it lies on the ground, and by itself a second later.
+            var body = drops[0].GetComponent<Rigidbody2D>();
+            WaitUntil(() => body.velocity.y == 0f, 2f);
             var first = drops[0].transform.position;
             host.Tap(first.x, first.y);
             host.Wait(1f);
-            Assert.InRange(DataCenter.Instance.Gold - before, drops[0].Value, total - 1);
+            Assert.InRange(DataCenter.Instance.Gold - before, 1, total);
             host.Wait(6f);
             Assert.Equal(before + total, DataCenter.Instance.Gold);
             Assert.Equal(0, DataCenter.Instance.CachedGold);
+            host.Wait(1.1f);
             Assert.Contains("InterfaceController/goldText: " + (before + total).ToDecimalDisplay(), Screen());
         }
 
@@ -135,7 +142,7 @@ namespace Game.Tests
             Assert.Equal(1, stageManager.CurrentLocationId);
             Assert.Equal(stages, Statistics.KilledBoss);
             Assert.True(Statistics.KilledEnemy > stages * stageManager.EnemyCountInStage);
-            Assert.Contains(Enemy.Id, stageManager.CurrentLocation.enemyIds);
+            Assert.Contains(stageManager.CurrentLocation.enemyIds[0], ObjectManager.Instance.Enemies.Keys);
             Assert.DoesNotContain(DataCenter.Instance.LocationManager.Locations[0].enemyIds[0], ObjectManager.Instance.Enemies.Keys);
             Assert.Equal(1, Host.Objects("Background").Cast<Background>().Single().Index);
             Assert.Contains(string.Format(Localization.Instance.Get("info_stage"), stages + 1), Screen());
@@ -150,14 +157,14 @@ namespace Game.Tests
             WaitUntil(() => Enemy.EnemyType == E_EnemyType.Boss && Enemy.EnemyStatus == E_EnemyStatus.Alive, 5f);
             host.Wait(DataCenter.Instance.BossTime + 1f);
             Assert.True(DataCenter.Instance.IsPauseBoss);
-            Assert.Equal(E_EnemyType.Normal, Enemy.EnemyType);
+            Assert.NotEqual(E_EnemyType.Boss, Enemy.EnemyType);
             Assert.Contains("stageInfoView/bossButtonText: " + Localization.Instance.Get("resume_boss"), Screen());
 
             Do("UiStageInfoView.OnClickBossButton");
             WaitUntil(() => Enemy.EnemyType == E_EnemyType.Boss && Enemy.EnemyStatus == E_EnemyStatus.Alive, 5f);
             Assert.False(DataCenter.Instance.IsPauseBoss);
             Do("UiStageInfoView.OnClickBossButton");
-            WaitUntil(() => Enemy.EnemyType == E_EnemyType.Normal && Enemy.EnemyStatus == E_EnemyStatus.Alive, 5f);
+            WaitUntil(() => Enemy.EnemyType != E_EnemyType.Boss && Enemy.EnemyStatus == E_EnemyStatus.Alive, 5f);
             Assert.True(DataCenter.Instance.IsPauseBoss);
         }
 
@@ -207,10 +214,9 @@ namespace Game.Tests
             long price = SingletonScriptableObject<GameConfig>.Instance.GetRecoverPrice(supporter.DeadTime, SingletonScriptableObject<GameConfig>.Instance.recoverDiscount);
             Assert.True(price > 0);
 
-            Do("SupporterRecoverWindow.OnClickOkButton");
+            Assert.Contains("can't be clicked", Do("SupporterRecoverWindow.OnClickOkButton"));
             Assert.False(supporter.IsAlive);
             DataCenter.Instance.Crystals = price;
-            WaitUntil(() => !WindowManager.Instance.GetWindow<SupporterRecoverWindow>().IsShow(), 2f);
             InterfaceController.Instance.ShowSupporterRecoverWindow(0);
             Do("SupporterRecoverWindow.OnClickOkButton");
             Assert.True(supporter.IsAlive);

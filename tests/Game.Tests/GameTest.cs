@@ -27,8 +27,19 @@ namespace Game.Tests
             PlayerPrefs.FilePath = Path.Combine(folder, "PlayerPrefs.json");
             Application.OpenedUrls.Clear();
             Application.IsQuitRequested = false;
-            SingletonScriptableObject<GameConfig>.Instance.apiUrl = "http://127.0.0.1:" + FreePort() + "/";
+            apiUrl = "http://127.0.0.1:" + FreePort() + "/";
+            SingletonScriptableObject<GameConfig>.Instance.apiUrl = apiUrl;
             host = new Host();
+        }
+
+        readonly string apiUrl;
+
+        /// <summary>A new start of the player (the prefs file and the server stay).</summary>
+        protected void Restart()
+        {
+            Engine.Reset();
+            SingletonScriptableObject<GameConfig>.Instance.apiUrl = apiUrl;
+            host.Boot();
         }
 
         static int FreePort()

@@ -60,8 +60,7 @@ namespace Game.Tests
 
                 // The same version written without its last part meets the minimum.
                 Server.Settings.MinAppVersion = "1.2.0";
-                Engine.Reset();
-                host.Boot();
+                Restart();
                 WaitUntil(() => User.Id != 0, 5f);
             }
             finally
