@@ -172,7 +172,13 @@ namespace Start
             Builder.Set(game, "fallInscriptionPrefab", Inscription("FallInscription"));
 
             var ui = Builder.Root<InterfaceController>();
-            Builder.Set(ui, "menuTabs", Tabs<UiMenuTabButton>(ui, "MenuTabs", 1, typeof(UiSupportersTabContent), typeof(UiHeroTabContent), typeof(UiArtifactsTabContent)));
+            var menuTabs = Tabs<UiMenuTabButton>(ui, "MenuTabs", 1, typeof(UiSupportersTabContent), typeof(UiHeroTabContent), typeof(UiArtifactsTabContent));
+            Builder.Set(ui, "menuTabs", menuTabs);
+            // The row after the last hired supporter is refreshed with the shown ones, so it
+            // appears as soon as it can be hired.
+            var supportersTable = Builder.Child<UiScrollTable>(menuTabs.TabContents[0], "uiScrollTable");
+            supportersTable.isNeedNextCellUpdate = true;
+            Builder.Set(menuTabs.TabContents[0], "uiScrollTable", supportersTable);
             Builder.Set(ui, "digitFlyPrefab", TextFlyPrefab("DigitFly"));
             Builder.Set(ui, "textFlyPrefab", TextFlyPrefab("TextFly"));
 

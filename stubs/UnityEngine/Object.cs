@@ -172,7 +172,7 @@ namespace UnityEngine
             map[source] = go;
             foreach (var c in source.components)
             {
-                Component copy = c is Transform ? go.transform : go.AttachRaw(c.GetType(), c);
+                Component copy = c is Transform ? go.AttachRaw(c.GetType(), null) : go.AttachRaw(c.GetType(), c);
                 map[c] = copy;
                 pairs.Add((c, copy));
             }
@@ -193,6 +193,14 @@ namespace UnityEngine
                 tt.localPosition = tf.localPosition;
                 tt.localScale = tf.localScale;
                 tt.eulerAngles = tf.eulerAngles;
+                if (from is RectTransform rf && to is RectTransform rt)
+                {
+                    rt.anchoredPosition = rf.anchoredPosition;
+                    rt.sizeDelta = rf.sizeDelta;
+                    rt.anchorMin = rf.anchorMin;
+                    rt.anchorMax = rf.anchorMax;
+                    rt.pivot = rf.pivot;
+                }
             }
         }
 

@@ -93,6 +93,20 @@ namespace Game.Tests
             DataCenter.Instance.UpdateData(E_EffectType.TapDamage);
         }
 
+        /// <summary>Gold as the game credits it, shown on the buttons after the next report.</summary>
+        protected void GiveGold(double gold)
+        {
+            GameController.Instance.ChangeGold(gold);
+            host.Wait(1.1f);
+        }
+
+        protected void GiveFragments(long fragments)
+        {
+            DataCenter.Instance.CachedFragments += fragments;
+            GameController.Instance.ChangeFragments(fragments);
+            host.Wait(1.1f);
+        }
+
         protected static Enemy Enemy
         {
             get { return DataCenter.Instance.CurrentEnemy; }
