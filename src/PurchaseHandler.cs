@@ -113,6 +113,7 @@ public class PurchaseHandler : SingletonMonoBehaviour<PurchaseHandler>, IStoreLi
             return;
         }
 
+        extensionProvider.GetExtension<IAppleExtensions>().RestoreTransactions(OnTransactionsRestored);
     }
 
     public bool NeedRestoreButton()

@@ -179,6 +179,10 @@ namespace Start
             var supportersTable = Builder.Child<UiScrollTable>(menuTabs.TabContents[0], "uiScrollTable");
             supportersTable.isNeedNextCellUpdate = true;
             Builder.Set(menuTabs.TabContents[0], "uiScrollTable", supportersTable);
+            // The offline gold drops from its button, high on the left of the screen.
+            var offlineBonusButton = Builder.Child<Button>(ui, "offlineBonusButton");
+            offlineBonusButton.transform.position = new Vector3(-7f, 4f, 0f);
+            Builder.Set(ui, "offlineBonusButton", offlineBonusButton);
             Builder.Set(ui, "digitFlyPrefab", TextFlyPrefab("DigitFly"));
             Builder.Set(ui, "textFlyPrefab", TextFlyPrefab("TextFly"));
 
@@ -192,7 +196,26 @@ namespace Start
 
             Builder.Root<TutorialController>();
             Builder.Root<NotificationController>();
-            Windows(AllWindows());
+            var windows = Windows(AllWindows());
+
+            // The store's pages: crystals and videos, real money, and the skins by part.
+            var store = Of<StoreWindow>(windows);
+            var storeTabs = Tabs<UiTabButton>(store, "uiTabs", 0, typeof(UiStoreVirtualTabContent), typeof(UiStoreRealTabContent), typeof(UiTabContent));
+            var skinsTabs = Tabs<UiTabButton>(storeTabs.TabContents[2], "skinsUiTabs", 0, typeof(UiSkinsTabContent), typeof(UiSkinsTabContent), typeof(UiSkinsTabContent));
+            for (int i = 0; i < 3; i++)
+                Builder.Set(skinsTabs.TabContents[i], "skinType", (E_SkinType)i);
+            Builder.Set(storeTabs.TabContents[2], "subUiTabs", skinsTabs);
+            Builder.Set(store, "uiTabs", storeTabs);
+            Builder.Set(store, "skinsUiTabs", skinsTabs);
+
+            // The daily window's pages: the activity bonus, then the daily rewards.
+            var daily = Of<DailyWindow>(windows);
+            Builder.Set(daily, "uiTabs", Tabs<UiTabButton>(daily, "uiTabs", 0, typeof(UiActivityBonusTabContent), typeof(UiDailyRewardTabContent)));
+        }
+
+        static T Of<T>(WindowManager windows) where T : Window
+        {
+            return windows.GetComponentsInChildren<T>(true).Single();
         }
 
         static void LoadingScene()

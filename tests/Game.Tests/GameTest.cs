@@ -26,6 +26,11 @@ namespace Game.Tests
             Application.persistentDataPath = folder;
             PlayerPrefs.FilePath = Path.Combine(folder, "PlayerPrefs.json");
             Application.OpenedUrls.Clear();
+            Application.platform = RuntimePlatform.Android;
+            DataCenter.IsRateAppShowed = false;
+            DataCenter.IsCheckOfflineBonus = false;
+            DataCenter.OfflineBonusGold = 0;
+            ChatController.LastReceivedTime = 0;
             Application.IsQuitRequested = false;
             apiUrl = "http://127.0.0.1:" + FreePort() + "/";
             SingletonScriptableObject<GameConfig>.Instance.apiUrl = apiUrl;
@@ -76,6 +81,13 @@ namespace Game.Tests
             host.Start();
             WaitUntil(() => ActiveScene == "Scenes/GameScene" && GameController.Instance != null
                 && DataCenter.Instance.CurrentEnemy != null && DataCenter.Instance.CurrentEnemy.EnemyStatus == E_EnemyStatus.Alive, 20f);
+            if (tutorialDone)
+            {
+                // The sync loop shows the time-limited gift of the data first; it is put off.
+                WaitUntil(() => Shown<GiftWindow>(), 3f);
+                Do("GiftWindow.OnClickCloseButton");
+                host.Wait(0.3f);
+            }
         }
 
         /// <summary>Reloads the game scene under the preloader, as the game does.</summary>
@@ -105,6 +117,18 @@ namespace Game.Tests
             DataCenter.Instance.CachedFragments += fragments;
             GameController.Instance.ChangeFragments(fragments);
             host.Wait(1.1f);
+        }
+
+        protected void GiveCrystals(long crystals)
+        {
+            DataCenter.Instance.CachedCrystals += crystals;
+            GameController.Instance.ChangeCrystals(crystals);
+            host.Wait(1.1f);
+        }
+
+        protected static bool Shown<T>() where T : Window
+        {
+            return WindowManager.Instance.GetWindow<T>().IsShow();
         }
 
         protected static Enemy Enemy
