@@ -206,6 +206,15 @@ namespace Start
                 Builder.Set(skinsTabs.TabContents[i], "skinType", (E_SkinType)i);
             Builder.Set(storeTabs.TabContents[2], "subUiTabs", skinsTabs);
             Builder.Set(store, "uiTabs", storeTabs);
+            // The hero the skins are tried on, one sprite a part.
+            var model = Builder.Child<Hero>(store, "hero");
+            foreach (var part in new[] { "headGOs", "bodyGOs", "weaponGOs" })
+            {
+                var go = new GameObject(part + "_0", typeof(SpriteRenderer));
+                go.transform.SetParent(model.transform, false);
+                Builder.Set(model, part, new[] { go });
+            }
+            Builder.Set(store, "hero", model);
             Builder.Set(store, "skinsUiTabs", skinsTabs);
 
             // The daily window's pages: the activity bonus, then the daily rewards.

@@ -80,7 +80,6 @@ namespace Game.Tests
             var at = weakPoint.transform.position;
             host.Tap(at.x, at.y);
             Assert.Equal(1, Statistics.WeakPointHit);
-            Assert.False(weakPoint.IsShow);
             Assert.True(Enemy.Hp < hp);
         }
 

@@ -126,6 +126,26 @@ namespace Game.Tests
             host.Wait(1.1f);
         }
 
+        /// <summary>The command name of the live object of a class that matches, e.g.
+        /// "UiStoreCell[3]".</summary>
+        protected static string Nth<T>(System.Func<T, bool> pick) where T : Component
+        {
+            var all = Host.Objects(typeof(T).Name);
+            int index = all.FindIndex(c => pick((T)c));
+            Assert.True(index >= 0, "no such " + typeof(T).Name);
+            return typeof(T).Name + "[" + index + "]";
+        }
+
+        protected static string StoreCell(int itemId)
+        {
+            return Nth<UiStoreCell>(c => c.gameObject.activeInHierarchy && Builder.Get<StoreItem>(c, "storeItem").id == itemId);
+        }
+
+        protected static string SkinCell(int skinId)
+        {
+            return Nth<UiSkinCell>(c => c.gameObject.activeInHierarchy && Builder.Get<Skin>(c, "skin").id == skinId);
+        }
+
         protected static bool Shown<T>() where T : Window
         {
             return WindowManager.Instance.GetWindow<T>().IsShow();
