@@ -4,11 +4,18 @@ using UnityEngine;
 
 public static class CryptoController
 {
+    private const string FIXED_KEY = "OBSCURED_PREFS_KEY_PLACEHOLDER";
+
     public static string PrefsCryptoKey
     {
         get
         {
-            return ObscuredPrefs.GetString("CryptoKey");
+            // The per-device key is stored under the fixed key, whichever key is in use now.
+            string currentKey = ObscuredPrefs.CryptoKey;
+            ObscuredPrefs.CryptoKey = FIXED_KEY;
+            string value = ObscuredPrefs.GetString("CryptoKey");
+            ObscuredPrefs.CryptoKey = currentKey;
+            return value;
         }
         set
         {
@@ -20,7 +27,7 @@ public static class CryptoController
     {
         // The fixed key must be set first, because the stored per-device key is itself read
         // through ObscuredPrefs.
-        ObscuredPrefs.CryptoKey = "OBSCURED_PREFS_KEY_PLACEHOLDER";
+        ObscuredPrefs.CryptoKey = FIXED_KEY;
         if (string.IsNullOrEmpty(PrefsCryptoKey))
         {
             // First run only: the key is stored as the decimal text of a random int.

@@ -479,7 +479,11 @@ public class GameController : MonoBehaviour {
       // Инициализировать туториал
       TutorialController.Instance.Init ();
 
-      yield break;
+      // A tutorial saved past its last resumable step is marked complete by Init, and the sync
+      // goes on; otherwise it restarts when the tutorial reaches step 10.
+      if (!TutorialController.IsComplete) {
+        yield break;
+      }
     }
 
     // Найдено кристаллов больше допустимого, а значит точно скрыта накрутка кристаллов

@@ -951,7 +951,7 @@ public class NetworkController : SingletonMonoBehaviour<NetworkController>
         // Subscribers are notified after every request that was not aborted, before the per-call
         // callback runs.
         if (onInternetConnection != null)
-            onInternetConnection(false);
+            onInternetConnection(IsInternetConnection);
 
         // The callback is the per-call closure. It does its own error check and then chooses
         // success or fail, so this coroutine never decides the outcome itself.

@@ -3,6 +3,8 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using CodeStage.AntiCheat.ObscuredTypes;
+using com.playGenesis.VkUnityPlugin;
 using Start;
 using UnityEngine;
 using Xunit;
@@ -21,6 +23,9 @@ namespace Game.Tests
         protected GameTest()
         {
             Engine.Reset();
+            ObscuredPrefs.CryptoKey = defaultCryptoKey;
+            VkApi.Token = "";
+            VkApi.VkApiInstance.ClearEvents();
             folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             Application.persistentDataPath = folder;
@@ -38,11 +43,16 @@ namespace Game.Tests
         }
 
         readonly string apiUrl;
+        static readonly string defaultCryptoKey = ObscuredPrefs.CryptoKey;
 
-        /// <summary>A new start of the player (the prefs file and the server stay).</summary>
+        /// <summary>A new start of the program (the prefs file and the server stay): the player
+        /// and the plug-ins begin again.</summary>
         protected void Restart()
         {
+            host.Quit();
             Engine.Reset();
+            ObscuredPrefs.CryptoKey = defaultCryptoKey;
+            PlayerPrefs.FilePath = PlayerPrefs.FilePath;
             SingletonScriptableObject<GameConfig>.Instance.apiUrl = apiUrl;
             host.Boot();
         }
@@ -144,6 +154,33 @@ namespace Game.Tests
         protected static string SkinCell(int skinId)
         {
             return Nth<UiSkinCell>(c => c.gameObject.activeInHierarchy && Builder.Get<Skin>(c, "skin").id == skinId);
+        }
+
+        /// <summary>Logs in with VK from the settings, as a player does, with the VK account of
+        /// the token.</summary>
+        protected void LoginVk(string token)
+        {
+            VkApi.Token = token;
+            Do("InterfaceController.OnClickSettingsButton");
+            Do("SettingsWindow.OnClickSocialLoginButton");
+            WaitUntil(() => User.SocialToken == token && Shown<MessageWindow>(), 3f);
+            Do("MessageWindow.OnClickOkButton");
+            host.Wait(0.5f);
+        }
+
+        /// <summary>A request to the server as the player, e.g. for what a second user does.</summary>
+        protected string Send(string endpoint, string form, string sessionKey = null)
+        {
+            var client = new System.Net.Http.HttpClient();
+            var config = SingletonScriptableObject<GameConfig>.Instance;
+            var url = config.apiUrl + endpoint + "?api_key=" + config.apiKey;
+            System.Net.Http.HttpResponseMessage reply;
+            if (form == null)
+                reply = client.GetAsync(url + "&session_key=" + (sessionKey ?? User.SessionKey)).Result;
+            else
+                reply = client.PostAsync(url, new System.Net.Http.StringContent(form + "&session_key=" + (sessionKey ?? User.SessionKey),
+                    System.Text.Encoding.UTF8, "application/x-www-form-urlencoded")).Result;
+            return (int)reply.StatusCode + " " + reply.Content.ReadAsStringAsync().Result;
         }
 
         protected static bool Shown<T>() where T : Window

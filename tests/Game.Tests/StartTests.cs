@@ -28,18 +28,10 @@ namespace Game.Tests
             Assert.False(string.IsNullOrEmpty(key));
             Assert.Equal(1f, Live<ComicsController>() == null ? 0f : 1f);
 
-            host.Quit();
-            host.Dispose();
-            PlayerPrefs.FilePath = PlayerPrefs.FilePath;
-            using (var again = new Start.Host())
-            {
-                again.Start();
-                for (int i = 0; i < 450 && ActiveScene != "Scenes/GameScene"; i++)
-                    again.Frame();
-                Assert.Equal("Scenes/GameScene", ActiveScene);
-                Assert.Equal(id, User.Id);
-                Assert.Equal(key, User.SessionKey);
-            }
+            Restart();
+            WaitUntil(() => ActiveScene == "Scenes/GameScene", 15f);
+            Assert.Equal(id, User.Id);
+            Assert.Equal(key, User.SessionKey);
         }
 
         [Fact]

@@ -119,14 +119,6 @@ namespace Game.Tests
             Assert.Contains("409", Send("transactions/set", "store_type=0&transaction_id=T1&product_id=crystals100&price=99&recipe="));
         }
 
-        string Send(string endpoint, string form)
-        {
-            var client = new System.Net.Http.HttpClient();
-            var content = new System.Net.Http.StringContent(form + "&session_key=" + User.SessionKey, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded");
-            var reply = client.PostAsync(SingletonScriptableObject<GameConfig>.Instance.apiUrl + endpoint + "?api_key=" + SingletonScriptableObject<GameConfig>.Instance.apiKey, content).Result;
-            return (int)reply.StatusCode + " " + reply.Content.ReadAsStringAsync().Result;
-        }
-
         [Fact]
         public void WithoutItsCatalogueTheRealMoneyPageOffersARefresh()
         {
