@@ -359,8 +359,12 @@ namespace UnityEngine
         /// player (used between tests).</summary>
         public static void Reset()
         {
-            foreach (var go in objects.Where(o => o.transform.parent == null && !o.destroyed).ToList())
-                DestroyNow(go);
+            // Scripts that reach for a singleton while being destroyed make new objects; those go too.
+            for (int pass = 0; pass < 5 && objects.Any(o => !o.destroyed); pass++)
+            {
+                foreach (var go in objects.Where(o => o.transform.parent == null && !o.destroyed).ToList())
+                    DestroyNow(go);
+            }
             objects.Clear();
             toDestroy.Clear();
             pendingOperations.Clear();

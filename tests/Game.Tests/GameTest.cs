@@ -36,6 +36,7 @@ namespace Game.Tests
             DataCenter.IsCheckOfflineBonus = false;
             DataCenter.OfflineBonusGold = 0;
             ChatController.LastReceivedTime = 0;
+            typeof(SiegeManager).GetField("siege", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             Application.IsQuitRequested = false;
             apiUrl = "http://127.0.0.1:" + FreePort() + "/";
             SingletonScriptableObject<GameConfig>.Instance.apiUrl = apiUrl;
@@ -83,7 +84,7 @@ namespace Game.Tests
 
         /// <summary>Starts the game and plays on to the game scene, with the comic seen and, unless
         /// asked, the tutorial done; returns when the first enemy stands.</summary>
-        protected void EnterGame(bool tutorialDone = true)
+        protected void EnterGame(bool tutorialDone = true, bool limitedGift = false)
         {
             ComicsController.IsComplete = true;
             if (tutorialDone)
@@ -91,11 +92,14 @@ namespace Game.Tests
             host.Start();
             WaitUntil(() => ActiveScene == "Scenes/GameScene" && GameController.Instance != null
                 && DataCenter.Instance.CurrentEnemy != null && DataCenter.Instance.CurrentEnemy.EnemyStatus == E_EnemyStatus.Alive, 20f);
-            if (tutorialDone)
+            if (tutorialDone && !limitedGift)
             {
-                // The sync loop shows the time-limited gift of the data first; it is put off.
+                // The sync loop shows the time-limited gift of the data first; it is put off, and
+                // marked as collected so that it does not come back.
                 WaitUntil(() => Shown<GiftWindow>(), 3f);
                 Do("GiftWindow.OnClickCloseButton");
+                foreach (var reward in DataCenter.Instance.LimitedRewardManager.LimitedRewards)
+                    reward.IsCollected = true;
                 host.Wait(0.3f);
             }
         }
