@@ -175,6 +175,35 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheSiegeButtonFollowsAJoinedSiegeToItsEnd()
+        {
+            EnterGame();
+            LoginVk("vk-token-1");
+            CreateClan("Wolves");
+            Send("clans/members/addRubies", "count=1000");
+            var now = DateTime.UtcNow;
+            var wait = now.AddSeconds(1);
+            var start = now.AddSeconds(3);
+            var end = now.AddSeconds(5);
+            int siege = Server.AddSiege(new GameServer.SiegeSchedule { PrepareTime = now.AddMinutes(-1), WaitTime = wait, StartTime = start, EndTime = end });
+            Assert.StartsWith("200", Send("clans/owner/siege/join", "siege_id=" + siege + "&building_id=1"));
+            SleepUntil(wait.AddSeconds(0.1));
+            ReloadGame();
+            host.Wait(1f);
+            Assert.Equal(siege, Data.SiegeManager.Siege.Id);
+            Assert.Equal(E_SiegeStatus.Wait, Data.SiegeManager.Siege.Status);
+            Assert.True(InterfaceController.Instance.SiegeButton.gameObject.activeSelf);
+            SleepUntil(start.AddSeconds(0.2));
+            host.Wait(1.1f);
+            Assert.Equal(E_SiegeStatus.Start, Data.SiegeManager.Siege.Status);
+            SleepUntil(end.AddSeconds(0.2));
+            host.Wait(2.1f);
+            // At its end the siege is polled until the server has no current siege.
+            Assert.Null(Data.SiegeManager.Siege);
+            Assert.False(InterfaceController.Instance.SiegeButton.gameObject.activeSelf);
+        }
+
+        [Fact]
         public void AValueAlteredOutsideTheGameMarksTheUserAsACheater()
         {
             EnterGame();
