@@ -28,6 +28,7 @@ public class UiChatTabs : UiTabs
     private void OnEnable()
     {
         TimeManager.onEverySecondUpdate += UpdatePlaceholderText;
+        ChatController.onWorldMessageReceived += OnWorldMessageReceived;
         ChatController.onClanMessageReceived += OnClanMessageReceived;
         ChatController.onPrivateMessageReceived += OnPrivateMessageReceived;
         ClanManager.onClanMemberChanged += OnClanMemberChanged;
@@ -37,6 +38,7 @@ public class UiChatTabs : UiTabs
     private void OnDisable()
     {
         TimeManager.onEverySecondUpdate -= UpdatePlaceholderText;
+        ChatController.onWorldMessageReceived -= OnWorldMessageReceived;
         ChatController.onClanMessageReceived -= OnClanMessageReceived;
         ChatController.onPrivateMessageReceived -= OnPrivateMessageReceived;
         ClanManager.onClanMemberChanged -= OnClanMemberChanged;
@@ -44,8 +46,7 @@ public class UiChatTabs : UiTabs
     }
 
     /// <summary>
-    /// Not subscribed to any event in this class, so the world notice is only cleared, never
-    /// raised, from here.
+    /// Marks the world tab when a world message arrives while another tab is open.
     /// </summary>
     private void OnWorldMessageReceived()
     {

@@ -69,6 +69,9 @@ namespace Start
 
             SceneManager.RegisterBuilder("Scenes/MainScene", () => Builder.Scene(MainScene));
             SceneManager.RegisterBuilder("Scenes/GameScene", () => Builder.Scene(GameScene));
+            SceneManager.RegisterBuilder("Scenes/ClanScene", () => Builder.Scene(ClanScene));
+            SceneManager.RegisterBuilder("Scenes/DungeonScene", () => Builder.Scene(DungeonScene));
+            SceneManager.RegisterBuilder("Scenes/SiegeScene", () => Builder.Scene(SiegeScene));
             SceneManager.RegisterBuilder("Scenes/LoadingScene", () => Builder.Scene(LoadingScene));
             SceneManager.RegisterBuilder("Scenes/ComicsScene", () => Builder.Scene(ComicsScene));
         }
@@ -109,7 +112,7 @@ namespace Start
                 go.transform.SetParent(tabs.transform, false);
                 contents[i] = (UiTabContent)typeof(Builder).GetMethod("Add").MakeGenericMethod(pages[i]).Invoke(null, new object[] { go });
                 if (go.GetComponent<ScrollRect>() == null)
-                    go.AddComponent<ScrollRect>();
+                    Builder.Fill(go.AddComponent<ScrollRect>(), 0);
             }
             Builder.Set(tabs, "uiTabButtons", buttons);
             Builder.Set(tabs, "uiTabContents", contents);
@@ -160,10 +163,7 @@ namespace Start
 
         static void GameScene()
         {
-            Stage();
-            Builder.Root<InputController>();
-            Builder.Root<InputTrail>();
-            Builder.Root<WeakPointGenerator>();
+            Fight();
 
             var game = Builder.Root<GameController>();
             Builder.Set(game, "bulletPrefab", Builder.Prefab("Bullet", typeof(Bullet)));
@@ -220,6 +220,70 @@ namespace Start
             // The daily window's pages: the activity bonus, then the daily rewards.
             var daily = Of<DailyWindow>(windows);
             Builder.Set(daily, "uiTabs", Tabs<UiTabButton>(daily, "uiTabs", 0, typeof(UiActivityBonusTabContent), typeof(UiDailyRewardTabContent)));
+        }
+
+        /// <summary>The chat: world, clan and private pages, each with its message row prefab.</summary>
+        static UiChatTabs ChatTabs(Component parent)
+        {
+            var tabs = Builder.Child<UiChatTabs>(parent, "uiChatTabs");
+            var buttons = new UiTabButton[3];
+            var contents = new UiTabContent[3];
+            for (int i = 0; i < 3; i++)
+            {
+                buttons[i] = Builder.Child<UiTabButton>(tabs, "UiTabButton_" + i);
+                var page = Builder.Child<UiChatTabContent>(tabs, ((E_ChatType)i).ToString());
+                Builder.Set(page, "chatType", (E_ChatType)i);
+                Builder.Set(page, "uiChatCellPrefab", Builder.Prefab("UiChatCell", typeof(UiChatCell)));
+                contents[i] = page;
+            }
+            Builder.Set(tabs, "uiTabButtons", buttons);
+            Builder.Set(tabs, "uiTabContents", contents);
+            return tabs;
+        }
+
+        /// <summary>A scene with fighting: the stage, the input, and the prefabs the fight spawns.</summary>
+        static void Fight()
+        {
+            Stage();
+            Builder.Root<InputController>();
+            Builder.Root<InputTrail>();
+            Builder.Root<WeakPointGenerator>();
+        }
+
+        static void ClanScene()
+        {
+            MainCamera();
+            Builder.Root<EventSystem>();
+            var clan = Builder.Root<ClanController>();
+            var pages = Tabs<UiTabButton>(clan, "pageUiTabs", 0, typeof(UiClanTabContent), typeof(UiTopClanTabContent), typeof(UiMapTabContent), typeof(UiDungeonTabContent), typeof(UiNewsTabContent));
+            Builder.Set(clan, "pageUiTabs", pages);
+            Builder.Set(pages.TabContents[1], "uiClanCellMax", 10);
+            var pageNumbers = Builder.Child<UiPageNumbers>(pages.TabContents[1], "uiPageNumbers");
+            Builder.Set(pageNumbers, "uiPageNumberMax", 5);
+            Builder.Set(pages.TabContents[1], "uiPageNumbers", pageNumbers);
+            Builder.Set(clan, "chatUiTabs", ChatTabs(clan));
+            Windows(AllWindows());
+        }
+
+        static void DungeonScene()
+        {
+            Fight();
+            var dungeon = Builder.Root<DungeonController>();
+            Builder.Set(dungeon, "uiChatTabs", ChatTabs(dungeon));
+            Builder.Set(dungeon, "bossInscriptionPrefab", Inscription("BossInscription"));
+            Builder.Set(dungeon, "victoryInscriptionPrefab", Inscription("VictoryInscription"));
+            Builder.Set(dungeon, "fallInscriptionPrefab", Inscription("FallInscription"));
+            Builder.Set(dungeon, "digitFlyPrefab", TextFlyPrefab("DigitFly"));
+            Windows(AllWindows());
+        }
+
+        static void SiegeScene()
+        {
+            Fight();
+            var siege = Builder.Root<SiegeController>();
+            Builder.Set(siege, "uiChatTabs", ChatTabs(siege));
+            Builder.Set(siege, "digitFlyPrefab", TextFlyPrefab("DigitFly"));
+            Windows(AllWindows());
         }
 
         static T Of<T>(WindowManager windows) where T : Window

@@ -177,7 +177,7 @@ namespace Game.Tests
         {
             var client = new System.Net.Http.HttpClient();
             var config = SingletonScriptableObject<GameConfig>.Instance;
-            var url = config.apiUrl + endpoint + "?api_key=" + config.apiKey;
+            var url = config.apiUrl + endpoint + (endpoint.Contains("?") ? "&" : "?") + "api_key=" + config.apiKey;
             System.Net.Http.HttpResponseMessage reply;
             if (form == null)
                 reply = client.GetAsync(url + "&session_key=" + (sessionKey ?? User.SessionKey)).Result;
