@@ -137,7 +137,7 @@ public class UiClanMemberCell : MonoBehaviour
 
         // While a siege is running the action is refused with a message and the callback is not
         // invoked. The cancel button has no such check.
-        if (SingletonResources<DataCenter>.Instance.SiegeManager.Siege.Status == E_SiegeStatus.Start)
+        if (SingletonResources<DataCenter>.Instance.SiegeManager.Siege != null && SingletonResources<DataCenter>.Instance.SiegeManager.Siege.Status == E_SiegeStatus.Start)
         {
             var messageWindow = WindowManager.Instance.GetWindow<MessageWindow>();
             messageWindow.onClickOkButton = () =>

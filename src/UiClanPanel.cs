@@ -139,7 +139,7 @@ public class UiClanPanel : MonoBehaviour
 
         // Control and exit are refused while a siege is running. Level-up and contribution are not
         // checked.
-        if (SingletonResources<DataCenter>.Instance.SiegeManager.Siege.Status == E_SiegeStatus.Start)
+        if (SingletonResources<DataCenter>.Instance.SiegeManager.Siege != null && SingletonResources<DataCenter>.Instance.SiegeManager.Siege.Status == E_SiegeStatus.Start)
         {
             var messageWindow = WindowManager.Instance.GetWindow<MessageWindow>();
             messageWindow.onClickOkButton = () =>
@@ -161,7 +161,7 @@ public class UiClanPanel : MonoBehaviour
     {
         AudioManager.Instance.PlaySound("Sounds/Click");
 
-        if (SingletonResources<DataCenter>.Instance.SiegeManager.Siege.Status == E_SiegeStatus.Start)
+        if (SingletonResources<DataCenter>.Instance.SiegeManager.Siege != null && SingletonResources<DataCenter>.Instance.SiegeManager.Siege.Status == E_SiegeStatus.Start)
         {
             var messageWindow = WindowManager.Instance.GetWindow<MessageWindow>();
             messageWindow.onClickOkButton = () =>

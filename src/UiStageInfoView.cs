@@ -75,6 +75,13 @@ public class UiStageInfoView : MonoBehaviour
     {
         SingletonMonoBehaviour<AudioManager>.Instance.PlaySound("Sounds/Click");
 
+        // Only the game scene pauses a boss; the dungeon shows the button with its timer but has
+        // no GameController.
+        if (GameController.Instance == null)
+        {
+            return;
+        }
+
         if (SingletonResources<DataCenter>.Instance.IsPauseBoss)
         {
             GameController.Instance.ResumeBoss();

@@ -196,7 +196,7 @@ namespace Start
 
             Builder.Root<TutorialController>();
             Builder.Root<NotificationController>();
-            var windows = Windows(AllWindows());
+            var windows = AllWindowsOf();
 
             // The store's pages: crystals and videos, real money, and the skins by part.
             var store = Of<StoreWindow>(windows);
@@ -262,7 +262,7 @@ namespace Start
             Builder.Set(pageNumbers, "uiPageNumberMax", 5);
             Builder.Set(pages.TabContents[1], "uiPageNumbers", pageNumbers);
             Builder.Set(clan, "chatUiTabs", ChatTabs(clan));
-            Windows(AllWindows());
+            AllWindowsOf();
         }
 
         static void DungeonScene()
@@ -274,7 +274,7 @@ namespace Start
             Builder.Set(dungeon, "victoryInscriptionPrefab", Inscription("VictoryInscription"));
             Builder.Set(dungeon, "fallInscriptionPrefab", Inscription("FallInscription"));
             Builder.Set(dungeon, "digitFlyPrefab", TextFlyPrefab("DigitFly"));
-            Windows(AllWindows());
+            AllWindowsOf();
         }
 
         static void SiegeScene()
@@ -283,7 +283,18 @@ namespace Start
             var siege = Builder.Root<SiegeController>();
             Builder.Set(siege, "uiChatTabs", ChatTabs(siege));
             Builder.Set(siege, "digitFlyPrefab", TextFlyPrefab("DigitFly"));
-            Windows(AllWindows());
+            AllWindowsOf();
+        }
+
+        /// <summary>The windows of a scene; the contribution slider calls its window when moved.</summary>
+        static WindowManager AllWindowsOf()
+        {
+            var windows = Windows(AllWindows());
+            var contribution = Of<ContributionClanWindow>(windows);
+            var slider = Builder.Child<Slider>(contribution, "slider");
+            slider.onValueChanged.AddListener(contribution.OnSliderValueChanged);
+            Builder.Set(contribution, "slider", slider);
+            return windows;
         }
 
         static T Of<T>(WindowManager windows) where T : Window

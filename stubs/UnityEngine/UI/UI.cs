@@ -123,9 +123,27 @@ namespace UnityEngine.UI
 
     public class Slider : Selectable
     {
+        public class SliderEvent : UnityEvent<float> { }
+
+        [SerializeField]
+        float m_Value;
+
         public float minValue;
         public float maxValue = 1f;
-        public float value;
+        public SliderEvent onValueChanged { get; } = new SliderEvent();
+
+        public float value
+        {
+            get { return m_Value; }
+            set
+            {
+                var v = Mathf.Clamp(value, minValue, maxValue);
+                if (v == m_Value)
+                    return;
+                m_Value = v;
+                onValueChanged.Invoke(v);
+            }
+        }
     }
 
     public class ScrollRect : UIBehaviour
