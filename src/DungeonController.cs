@@ -187,6 +187,7 @@ public class DungeonController : SingletonMonoBehaviour<DungeonController> {
   private void OnEnemyShow() {
     if (SingletonResources<DataCenter>.Instance.CurrentEnemy.EnemyType == E_EnemyType.Boss) {
       SingletonMonoBehaviour<AudioManager>.Instance.PlaySound("Sounds/BossShow");
+      weakPointGenerator.StartGenerate();
       uiEnemyInfoView.ShowTimer();
     }
 

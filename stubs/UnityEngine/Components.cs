@@ -25,8 +25,12 @@ namespace UnityEngine
         public string functionName;
     }
 
+    public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
+
     public class Animator : Behaviour
     {
+        public AnimatorUpdateMode updateMode;
+
         /// <summary>The states of the controller, one clip each (stand-in data).</summary>
         public AnimationClip[] clips = new AnimationClip[0];
         /// <summary>The state played whenever the animator is enabled (none when empty).</summary>
@@ -92,7 +96,7 @@ namespace UnityEngine
 
         internal override void EngineUpdate()
         {
-            Update(Time.deltaTime);
+            Update(updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime);
         }
 
         internal override void EngineEnable()
