@@ -317,6 +317,7 @@ public class SiegeController : SingletonMonoBehaviour<SiegeController>
 		{
 			ObjectManager.Instance.Supporters[id].Recover();
 			DataCenter.Instance.UpdateSupporterRelatedData(id);
+			DataCenter.Instance.Crystals -= price;
 
 			// 통계
 			Statistics.RecoveredSupporters++;

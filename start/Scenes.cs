@@ -286,7 +286,8 @@ namespace Start
             AllWindowsOf();
         }
 
-        /// <summary>The windows of a scene; the contribution slider calls its window when moved.</summary>
+        /// <summary>The windows of a scene; the contribution slider calls its window when moved; the
+        /// building and siege windows list clans (and members) on two tabs.</summary>
         static WindowManager AllWindowsOf()
         {
             var windows = Windows(AllWindows());
@@ -294,6 +295,8 @@ namespace Start
             var slider = Builder.Child<Slider>(contribution, "slider");
             slider.onValueChanged.AddListener(contribution.OnSliderValueChanged);
             Builder.Set(contribution, "slider", slider);
+            foreach (Window window in new Window[] { Of<BuildingInfoWindow>(windows), Of<SiegeInfoWindow>(windows) })
+                Builder.Set(window, "rightUiTabs", Tabs<UiTabButton>(window, "rightUiTabs", 0, typeof(UiTextTableTabContnent), typeof(UiTextTableTabContnent)));
             return windows;
         }
 
