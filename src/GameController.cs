@@ -475,7 +475,8 @@ public class GameController : MonoBehaviour {
     yield return CheatController.Instance.CheckTime ();
 
     // Первые запуск игры
-    if (!TutorialController.IsComplete) {
+    // Not when the loop restarts at step 10: the tutorial's last step is still running.
+    if (!TutorialController.IsComplete && TutorialController.Step < TutorialController.BUTTONS_SHOW_STEP) {
       // Инициализировать туториал
       TutorialController.Instance.Init ();
 

@@ -286,6 +286,7 @@ public class TutorialController : SingletonMonoBehaviour<TutorialController>
 			// Time is frozen so the weak point stays under the viewport-anchored highlight
 			// computed next; it is resumed right after the tap.
 			Time.timeScale = 0f;
+			GameController.Instance.WeakPointGenerator.StartGenerate();
 			GameController.Instance.WeakPointGenerator.GenerateWeakPoint();
 			WeakPoint weakPoint = GameController.Instance.WeakPointGenerator.GetWeakPoint();
 			// Viewport coordinates run 0..1, so they work directly as anchors; anchoredPosition 0
@@ -313,6 +314,7 @@ public class TutorialController : SingletonMonoBehaviour<TutorialController>
 			}
 			Time.timeScale = 1f;
 			GameController.Instance.WeakPointAttack();
+			GameController.Instance.WeakPointGenerator.StopGenerate();
 			buttonRT.gameObject.SetActive(false);
 			uiPoint.Hide();
 			isAnimation = true;

@@ -196,6 +196,7 @@ namespace Start
 
             Builder.Root<TutorialController>();
             Builder.Root<NotificationController>();
+            Builder.Root<FpsCounter>();
             var windows = AllWindowsOf();
 
             // The store's pages: crystals and videos, real money, and the skins by part.
