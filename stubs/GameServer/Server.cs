@@ -35,6 +35,9 @@ namespace GameServer
         public string ApiKey;
         public string MinAppVersion = "1.0.0";
         public string News = "";
+        /// <summary>The file the state is kept in between runs: read at the start, written at
+        /// the end; null keeps it in memory only.</summary>
+        public string StateFile;
 
         /// <summary>Social token -> the VK account it signs in (id, name). A token not listed here
         /// gets an account of its own, numbered from 100000, named "VK user &lt;id&gt;".</summary>
@@ -171,6 +174,8 @@ namespace GameServer
         {
             Settings = settings ?? new ServerSettings();
             InitState();
+            if (Settings.StateFile != null && File.Exists(Settings.StateFile))
+                LoadState(Settings.StateFile);
             AddUserRoutes();
             AddClanRoutes();
             AddEventRoutes();
@@ -200,6 +205,9 @@ namespace GameServer
         public void Dispose()
         {
             Stop();
+            if (Settings.StateFile != null)
+                lock (gate)
+                    SaveState(Settings.StateFile);
         }
 
         void Loop(HttpListener l)

@@ -1,5 +1,6 @@
 // Stand-in of the game's server: the in-memory state (users and sessions, gifts, transactions,
-// chat, clans, buildings, sieges, events) and the lookups the endpoint files share.
+// chat, clans, buildings, sieges, events), kept in a file between runs when set, and the lookups
+// the endpoint files share.
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
@@ -107,6 +108,35 @@ namespace GameServer
         readonly List<EventRec> events = new List<EventRec>();
         int nextUserId = 1, nextGiftId = 1, nextClanId = 1;
         long nextMessageId = 1, nextAccountId = 100000, scoreCounter;
+
+        /// <summary>The fields that make up the state kept between runs.</summary>
+        static readonly string[] kept =
+        {
+            nameof(users), nameof(sessions), nameof(tokenAccounts), nameof(expiredTokens), nameof(invitesRewarded),
+            nameof(gifts), nameof(transactions), nameof(messages), nameof(clans), nameof(buildings), nameof(sieges),
+            nameof(siegeResults), nameof(events), nameof(nextUserId), nameof(nextGiftId), nameof(nextClanId),
+            nameof(nextMessageId), nameof(nextAccountId), nameof(scoreCounter)
+        };
+
+        static System.Reflection.FieldInfo Field(string name)
+        {
+            return typeof(Server).GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+        }
+
+        void SaveState(string path)
+        {
+            var state = new JObject();
+            foreach (var name in kept)
+                state[name] = JToken.FromObject(Field(name).GetValue(this));
+            System.IO.File.WriteAllText(path, state.ToString());
+        }
+
+        void LoadState(string path)
+        {
+            var state = JObject.Parse(System.IO.File.ReadAllText(path));
+            foreach (var name in kept)
+                Field(name).SetValue(this, state[name].ToObject(Field(name).FieldType));
+        }
 
         void InitState()
         {

@@ -157,7 +157,7 @@ namespace Game.Tests
             host.Wait(DataCenter.Instance.BossTime + 1f);
             Assert.True(DataCenter.Instance.IsPauseBoss);
             Assert.NotEqual(E_EnemyType.Boss, Enemy.EnemyType);
-            Assert.Contains("stageInfoView/bossButtonText: " + Localization.Instance.Get("resume_boss"), Screen());
+            Assert.Contains("stageInfoView/bossButton/bossButtonText: " + Localization.Instance.Get("resume_boss"), Screen());
 
             Do("UiStageInfoView.OnClickBossButton");
             WaitUntil(() => Enemy.EnemyType == E_EnemyType.Boss && Enemy.EnemyStatus == E_EnemyStatus.Alive, 5f);
