@@ -39,7 +39,7 @@ namespace Game.Tests
             host.Wait(1f);
             Assert.Equal(Data.EventManager.EventRewards.Length, Host.Objects("UiEventRewardCell").Count(c => c.gameObject.activeInHierarchy));
             var screen = Screen();
-            Assert.Matches("EventWindow/timerText: (0:59:|1:00:00)", screen);
+            Assert.Matches("EventWindow/timerText: (59:\\d\\d|1:00:00)", screen);
             Assert.Contains("/nameText: Player 2", screen);
             Assert.Contains("/scoreText: 9", screen);
             var ranks = Send("events/getRanks?event_id=" + id, null).Replace(" ", "");
