@@ -174,11 +174,14 @@ namespace Start
             var ui = Builder.Root<InterfaceController>();
             var menuTabs = Tabs<UiMenuTabButton>(ui, "MenuTabs", 1, typeof(UiSupportersTabContent), typeof(UiHeroTabContent), typeof(UiArtifactsTabContent));
             Builder.Set(ui, "menuTabs", menuTabs);
-            // The row after the last hired supporter is refreshed with the shown ones, so it
-            // appears as soon as it can be hired.
-            var supportersTable = Builder.Child<UiScrollTable>(menuTabs.TabContents[0], "uiScrollTable");
-            supportersTable.isNeedNextCellUpdate = true;
-            Builder.Set(menuTabs.TabContents[0], "uiScrollTable", supportersTable);
+            // The row after the last shown supporter or skill is refreshed with the shown ones, so
+            // it appears as soon as it can be hired or unlocked.
+            for (int i = 0; i < 2; i++)
+            {
+                var table = Builder.Child<UiScrollTable>(menuTabs.TabContents[i], "uiScrollTable");
+                table.isNeedNextCellUpdate = true;
+                Builder.Set(menuTabs.TabContents[i], "uiScrollTable", table);
+            }
             // The offline gold drops from its button, high on the left of the screen.
             var offlineBonusButton = Builder.Child<Button>(ui, "offlineBonusButton");
             offlineBonusButton.transform.position = new Vector3(-7f, 4f, 0f);

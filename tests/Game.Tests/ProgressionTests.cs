@@ -52,6 +52,13 @@ namespace Game.Tests
             GiveGold(skill.Price);
             Do("UiActiveSkillCell[0].OnClickUpgradeButton");
             Assert.Equal(2, skill.Level);
+
+            // The next skill's row appears once the hero reaches its level.
+            var next = Data.ActiveSkillManager.ActiveSkills[1];
+            HeroLevel(next.unlockLevel);
+            GiveGold(next.Price);
+            Do("UiActiveSkillCell[1].OnClickUpgradeButton");
+            Assert.Equal(1, next.Level);
         }
 
         static void Unlock(int id)
