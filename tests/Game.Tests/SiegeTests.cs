@@ -48,6 +48,19 @@ namespace Game.Tests
             SleepUntilStatus(() => Send("clans/members/siege/getCurrent", null), "0,\"start_time\":0");
         }
 
+        /// <summary>The player's clan joined the watchtower's siege, which has started; the
+        /// game shows its button.</summary>
+        int InRunningSiege(double endIn)
+        {
+            ClanWithRubies(100);
+            int siege = Siege(0.5, endIn);
+            Assert.StartsWith("200", Send("clans/owner/siege/join", "siege_id=" + siege + "&building_id=1"));
+            SleepUntilStatus(() => Send("clans/members/siege/getCurrent", null), "1");
+            ReloadGame();
+            WaitUntil(() => InterfaceController.Instance.SiegeButton.gameObject.activeSelf, 3f);
+            return siege;
+        }
+
         void EnterClans()
         {
             Do("InterfaceController.OnClickClansButton");
@@ -119,12 +132,7 @@ namespace Game.Tests
         [Fact]
         public void AnAttackAddsItsScoreToTheLeaderboardAndWaitsItsCooldown()
         {
-            ClanWithRubies(100);
-            int siege = Siege(0.5, 120);
-            Assert.StartsWith("200", Send("clans/owner/siege/join", "siege_id=" + siege + "&building_id=1"));
-            SleepUntilStatus(() => Send("clans/members/siege/getCurrent", null), "1");
-            ReloadGame();
-            WaitUntil(() => InterfaceController.Instance.SiegeButton.gameObject.activeSelf, 3f);
+            int siege = InRunningSiege(120);
 
             Do("InterfaceController.OnClickSiegeButton");
             WaitUntil(() => Screen().Contains("(Clone)/text: 1. VK user"), 3f);
@@ -153,12 +161,7 @@ namespace Game.Tests
         [Fact]
         public void AnAttackPastTheSiegesEndGoesBackToTheGame()
         {
-            ClanWithRubies(100);
-            int siege = Siege(0.5, 2);
-            Assert.StartsWith("200", Send("clans/owner/siege/join", "siege_id=" + siege + "&building_id=1"));
-            SleepUntilStatus(() => Send("clans/members/siege/getCurrent", null), "1");
-            ReloadGame();
-            WaitUntil(() => InterfaceController.Instance.SiegeButton.gameObject.activeSelf, 3f);
+            InRunningSiege(2);
             GameController.Instance.AttackSiege();
             WaitUntil(() => ActiveScene == "Scenes/SiegeScene" && Enemy != null, 5f);
             SleepUntilStatus(() => Send("clans/members/siege/getCurrent", null), "0,\"start_time\":0");
@@ -173,12 +176,7 @@ namespace Game.Tests
         [Fact]
         public void AWoundedSupporterIsRevivedInTheSiegeForCrystals()
         {
-            ClanWithRubies(100);
-            int siege = Siege(0.5, 120);
-            Assert.StartsWith("200", Send("clans/owner/siege/join", "siege_id=" + siege + "&building_id=1"));
-            SleepUntilStatus(() => Send("clans/members/siege/getCurrent", null), "1");
-            ReloadGame();
-            WaitUntil(() => InterfaceController.Instance.SiegeButton.gameObject.activeSelf, 3f);
+            InRunningSiege(120);
             GiveGold(1000);
             Do("UiSupporterCell[0].OnClickUpgradeButton");
             var supporter = Data.SupporterManager.SupporterData[0];
