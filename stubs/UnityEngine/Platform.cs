@@ -31,7 +31,7 @@ namespace UnityEngine
         public static readonly List<string> OpenedUrls = new List<string>();
 
         public static string version { get; set; } = Environment.GetEnvironmentVariable("UNITY_APP_VERSION") ?? "1.0.0";
-        public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
+        public static RuntimePlatform platform { get; set; } = (RuntimePlatform)Enum.Parse(typeof(RuntimePlatform), Environment.GetEnvironmentVariable("UNITY_PLATFORM") ?? "Android");
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static string productName { get; set; } = "IdleGame";
         public static string identifier { get; set; } = "com.example.idlegame";
