@@ -3,6 +3,7 @@
 // the endpoint files share.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Security.Cryptography;
 using Newtonsoft.Json.Linq;
 
@@ -150,32 +151,28 @@ namespace GameServer
 
         int AddEventRec(EventSchedule schedule)
         {
-            if (schedule.Id <= 0)
-            {
-                int max = 0;
-                foreach (var e in events)
-                    max = Math.Max(max, e.S.Id);
-                schedule.Id = max + 1;
-            }
-            if (events.Exists(e => e.S.Id == schedule.Id))
-                throw new ArgumentException("event id " + schedule.Id + " is taken");
+            schedule.Id = FreeId(schedule.Id, events.Select(e => e.S.Id), "event");
             events.Add(new EventRec { S = schedule });
             return schedule.Id;
         }
 
         int AddSiegeRec(SiegeSchedule schedule)
         {
-            if (schedule.Id <= 0)
-            {
-                int max = 0;
-                foreach (var s in sieges)
-                    max = Math.Max(max, s.S.Id);
-                schedule.Id = max + 1;
-            }
-            if (sieges.Exists(s => s.S.Id == schedule.Id))
-                throw new ArgumentException("siege id " + schedule.Id + " is taken");
+            schedule.Id = FreeId(schedule.Id, sieges.Select(s => s.S.Id), "siege");
             sieges.Add(new SiegeRec { S = schedule });
             return schedule.Id;
+        }
+
+        /// <summary>The id asked for, or the next one after those taken when it is 0 or less;
+        /// an id already taken throws.</summary>
+        static int FreeId(int id, IEnumerable<int> taken, string what)
+        {
+            var ids = taken.ToList();
+            if (id <= 0)
+                id = ids.DefaultIfEmpty(0).Max() + 1;
+            if (ids.Contains(id))
+                throw new ArgumentException(what + " id " + id + " is taken");
+            return id;
         }
 
         UserRec NewUser()
