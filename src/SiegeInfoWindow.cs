@@ -81,8 +81,9 @@ public class SiegeInfoWindow : Window
 	{
 		switch (siege.Status)
 		{
+			case E_SiegeStatus.PREPARE:
 			case E_SiegeStatus.Wait:
-				// Wait and End keep the button disabled; only Start can enable it.
+				// PREPARE, Wait and End keep the button disabled; only Start can enable it.
 				timerText.text = string.Format(Localization.Instance.Get("siege_timer_to_start"), siege.StartTime.Subtract(DateTime.UtcNow).TotalSeconds.ToTimeFormat());
 				attackButton.interactable = false;
 				attackButtonText.text = string.Format(Localization.Instance.Get("siege_attack"), (int)GameConfig.Instance.siegeAttakLimit - (int)siege.RemainsAttack, GameConfig.Instance.siegeAttakLimit);

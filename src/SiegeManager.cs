@@ -39,10 +39,11 @@ public class SiegeManager : MonoBehaviour
 		if (siege == null)
 			return;
 
-		// The status only moves forward, Wait to Start to End, checked once per second against
-		// UTC.
+		// The status only moves forward, PREPARE or Wait to Start to End, checked once per second
+		// against UTC.
 		switch (siege.Status)
 		{
+			case E_SiegeStatus.PREPARE:
 			case E_SiegeStatus.Wait:
 				if (DateTime.UtcNow > siege.StartTime)
 					SetSiegeStatus(E_SiegeStatus.Start);

@@ -175,32 +175,54 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheSiegeButtonFollowsAJoinedSiegeToItsEnd()
+        public void TheSiegeButtonFollowsAJoinedSiegeFromItsJoinPhaseToItsEnd()
         {
             EnterGame();
             LoginVk("vk-token-1");
             CreateClan("Wolves");
             Send("clans/members/addRubies", "count=1000");
             var now = DateTime.UtcNow;
-            var wait = now.AddSeconds(1);
             var start = now.AddSeconds(3);
-            var end = now.AddSeconds(5);
-            int siege = Server.AddSiege(new GameServer.SiegeSchedule { PrepareTime = now.AddMinutes(-1), WaitTime = wait, StartTime = start, EndTime = end });
+            var end = now.AddSeconds(13);
+            int siege = Server.AddSiege(new GameServer.SiegeSchedule { PrepareTime = now.AddMinutes(-1), StartTime = start, EndTime = end });
             Assert.StartsWith("200", Send("clans/owner/siege/join", "siege_id=" + siege + "&building_id=1"));
-            SleepUntil(wait.AddSeconds(0.1));
             ReloadGame();
             host.Wait(1f);
             Assert.Equal(siege, Data.SiegeManager.Siege.Id);
-            Assert.Equal(E_SiegeStatus.Wait, Data.SiegeManager.Siege.Status);
+            Assert.Equal(E_SiegeStatus.PREPARE, Data.SiegeManager.Siege.Status);
             Assert.True(InterfaceController.Instance.SiegeButton.gameObject.activeSelf);
+
+            // In the join phase the window counts down to the start, and the attack is off.
+            Do("InterfaceController.OnClickSiegeButton");
+            Assert.Contains(string.Format(Localization.Instance.Get("siege_timer_to_start"), "0:0"), Screen());
+            Assert.Contains(string.Format(Localization.Instance.Get("siege_attack"), 0, 3), Screen());
+            Assert.Contains("can't be clicked", Do("SiegeInfoWindow.OnClickAttackButton"));
+
             SleepUntil(start.AddSeconds(0.2));
             host.Wait(1.1f);
             Assert.Equal(E_SiegeStatus.Start, Data.SiegeManager.Siege.Status);
+            Assert.Contains(string.Format(Localization.Instance.Get("siege_timer_to_end"), "0:"), Screen());
+            Do("SiegeInfoWindow.OnClickAttackButton");
+            WaitUntil(() => ActiveScene == "Scenes/SiegeScene" && Enemy != null && Enemy.EnemyStatus == E_EnemyStatus.Alive, 5f);
+            var position = SingletonScriptableObject<GameConfig>.Instance.enemyPosition;
+            for (int i = 0; i < 5; i++)
+                host.Tap(position.x, position.y);
+            host.Wait(1.1f);
+            Do("SiegeController.OnClickAbortButton");
+            Do("MessageWindow.OnClickOkButton");
+            WaitUntil(() => Screen().Contains("Score"), 3f);
+            var clans = JObject.Parse(Send("clans/members/siege/getLeaderboard", "siege_id=" + siege + "&building_id=1").Substring(4))["data"]["clans"];
+            Assert.True((double)clans[0]["damage"] > 0);
+            Do("MessageWindow.OnClickOkButton");
+            WaitUntil(() => ActiveScene == "Scenes/GameScene" && GameController.Instance != null && !SceneController.Instance.Preloader.IsActive(), 5f);
+
+            // At its end the siege is polled until the server has no current siege, and the
+            // result comes without a reload.
             SleepUntil(end.AddSeconds(0.2));
             host.Wait(2.1f);
-            // At its end the siege is polled until the server has no current siege.
             Assert.Null(Data.SiegeManager.Siege);
             Assert.False(InterfaceController.Instance.SiegeButton.gameObject.activeSelf);
+            WaitUntil(() => Shown<SiegeVictoryWindow>(), 3f);
         }
 
         [Fact]
