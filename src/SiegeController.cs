@@ -317,7 +317,6 @@ public class SiegeController : SingletonMonoBehaviour<SiegeController>
 		{
 			ObjectManager.Instance.Supporters[id].Recover();
 			DataCenter.Instance.UpdateSupporterRelatedData(id);
-			DataCenter.Instance.Crystals -= price;
 
 			// 통계
 			Statistics.RecoveredSupporters++;

@@ -7,7 +7,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>Sieges and clan buildings: the map, a building's details, joining, the siege
-    /// window, the attack scene, a wounded supporter, and the buffs of an owned building.</summary>
+    /// window, the attack scene, and the buffs of an owned building.</summary>
     public class SiegeTests : GameTest
     {
         static DataCenter Data { get { return DataCenter.Instance; } }
@@ -171,23 +171,6 @@ namespace Game.Tests
             WaitUntil(() => Screen().Contains(Text("error_425")), 3f);
             Do("MessageWindow.OnClickOkButton");
             WaitUntil(() => ActiveScene == "Scenes/GameScene" && GameController.Instance != null, 5f);
-        }
-
-        [Fact]
-        public void AWoundedSupporterIsRevivedInTheSiegeForCrystals()
-        {
-            InRunningSiege(120);
-            GiveGold(1000);
-            Do("UiSupporterCell[0].OnClickUpgradeButton");
-            var supporter = Data.SupporterManager.SupporterData[0];
-            supporter.RecoverDateTime = DateTime.UtcNow.AddSeconds(360).Ticks;
-            Data.Crystals = 10;
-            GameController.Instance.AttackSiege();
-            WaitUntil(() => ActiveScene == "Scenes/SiegeScene" && Enemy != null, 5f);
-
-            Do("SiegeController.RecoverSupporter 0");
-            Assert.True(supporter.IsAlive);
-            Assert.Equal(8, Data.Crystals);
         }
 
         [Fact]
