@@ -63,6 +63,7 @@ namespace Start
             Builder.Length("ClanColorsWindow.uiClanColorButtons", 8);
             Builder.Length("BuildingInfoWindow.starGOs", 3);
             Builder.Length("SiegeInfoWindow.starGOs", 3);
+            Builder.Length("EventRewardWindow.uiGiftViews", 2);
             Builder.Companions("UiScrollTable", typeof(ScrollRect));
             Builder.Companions("LocalizedText", typeof(Text));
             Builder.Companions("LocalizedImage", typeof(Image));

@@ -41,10 +41,8 @@ namespace Game.Tests
             int first = User.Id;
 
             // Another device: a new account, then the same VK login.
-            host.Quit();
-            PlayerPrefs.FilePath = System.IO.Path.Combine(folder, "OtherDevice.json");
-            Restart();
-            WaitUntil(() => GameController.Instance != null && Enemy != null && Enemy.EnemyStatus == E_EnemyStatus.Alive, 20f);
+            Restart(System.IO.Path.Combine(folder, "OtherDevice.json"));
+            WaitUntil(() => !SceneController.Instance.Preloader.IsActive() && GameController.Instance != null && Enemy != null && Enemy.EnemyStatus == E_EnemyStatus.Alive, 20f);
             Assert.NotEqual(first, User.Id);
             Assert.Equal(1, Data.HeroData.Level);
             VkApi.Token = "vk-token-1";
@@ -146,7 +144,6 @@ namespace Game.Tests
             int id = User.Id;
             HeroLevel(15);
             GiveGold(123);
-            host.Quit();
             Restart();
             WaitUntil(() => GameController.Instance != null && Enemy != null && Enemy.EnemyStatus == E_EnemyStatus.Alive, 20f);
             Assert.Equal(id, User.Id);

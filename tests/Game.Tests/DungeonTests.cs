@@ -15,7 +15,7 @@ namespace Game.Tests
             EnterGame();
             LoginVk("vk-token-1");
             Do("InterfaceController.OnClickClansButton");
-            WaitUntil(() => ActiveScene == "Scenes/ClanScene" && !Shown<LoadingWindow>() && ClanController.Instance.PageUiTabs.IsInit, 5f);
+            WaitUntil(() => ActiveScene == "Scenes/ClanScene" && !SceneController.Instance.Preloader.IsActive() && !Shown<LoadingWindow>() && ClanController.Instance.PageUiTabs.IsInit, 5f);
             Do("ClanController.pageUiTabs.OnClickTabButton 3");
             Do("UiDungeonTabContent.OnClickDungeonButton " + id);
             Do("UiDungeonTabContent.OnClickAttackDungeonButton");
@@ -34,7 +34,7 @@ namespace Game.Tests
 
             Do("DungeonController.OnClickExitButton");
             Do("MessageWindow.OnClickOkButton");
-            WaitUntil(() => ActiveScene == "Scenes/ClanScene" && !Shown<LoadingWindow>() && ClanController.Instance.PageUiTabs.IsInit, 5f);
+            WaitUntil(() => ActiveScene == "Scenes/ClanScene" && !SceneController.Instance.Preloader.IsActive() && !Shown<LoadingWindow>() && ClanController.Instance.PageUiTabs.IsInit, 5f);
             Do("ClanController.pageUiTabs.OnClickTabButton 3");
             host.Wait(1.1f);
             Assert.DoesNotContain("Enter", Screen());

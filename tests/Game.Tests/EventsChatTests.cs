@@ -198,14 +198,14 @@ namespace Game.Tests
             EnterGame();
             LoginVk("vk-token-1");
             OpenChat();
-            var tabs = Builder.Get<UiTabButton[]>(Live<UiChatTabs>(), "uiTabButtons");
-            Assert.False(tabs[(int)E_ChatType.Clan].Interactable);
+            Assert.Contains("can't be clicked", Do("UiChatTabs.OnClickTabButton 1"));
+            Assert.Equal((int)E_ChatType.World, Live<UiChatTabs>().ActiveTabIndex);
             Send("clans/create", "name=Wolves&description=d");
             Do("ClanController.OnClickHomeButton");
             WaitUntil(() => ActiveScene == "Scenes/GameScene" && GameController.Instance != null, 5f);
             OpenChat();
-            tabs = Builder.Get<UiTabButton[]>(Live<UiChatTabs>(), "uiTabButtons");
-            Assert.True(tabs[(int)E_ChatType.Clan].Interactable);
+            Assert.Equal("", Do("UiChatTabs.OnClickTabButton 1"));
+            Assert.Equal((int)E_ChatType.Clan, Live<UiChatTabs>().ActiveTabIndex);
         }
     }
 

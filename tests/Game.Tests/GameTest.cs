@@ -46,14 +46,16 @@ namespace Game.Tests
         readonly string apiUrl;
         static readonly string defaultCryptoKey = ObscuredPrefs.CryptoKey;
 
-        /// <summary>A new start of the program (the prefs file and the server stay): the player
-        /// and the plug-ins begin again.</summary>
-        protected void Restart()
+        /// <summary>A new start of the program (the server stays; the prefs file too, unless
+        /// another device's is given): the player and the plug-ins begin again.</summary>
+        protected void Restart(string prefsFile = null)
         {
             host.Quit();
             Engine.Reset();
             ObscuredPrefs.CryptoKey = defaultCryptoKey;
-            PlayerPrefs.FilePath = PlayerPrefs.FilePath;
+            PlayerPrefs.FilePath = prefsFile ?? PlayerPrefs.FilePath;
+            DataCenter.IsCheckOfflineBonus = false;
+            DataCenter.OfflineBonusGold = 0;
             SingletonScriptableObject<GameConfig>.Instance.apiUrl = apiUrl;
             host.Boot();
         }

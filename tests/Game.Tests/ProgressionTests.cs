@@ -30,11 +30,15 @@ namespace Game.Tests
             Assert.True(hero.Damage > damage);
 
             GiveGold(1e6 - Data.Gold);
-            int levels = hero.GetUpgradableLevel(Data.Gold);
+            // The bulk button shows after a first click.
+            Assert.Contains("can't be clicked", Do("UiHeroCell.uiMultiButton.OnClickSecondButton"));
+            Do("UiHeroCell.uiMultiButton.OnClickFirstButton");
+            double gold = Data.Gold;
+            int levels = hero.GetUpgradableLevel(gold);
             double bulk = hero.GetPrice(levels);
             Do("UiHeroCell.uiMultiButton.OnClickSecondButton");
-            Assert.Equal(2 + levels, hero.Level);
-            Assert.Equal(1e6 - bulk, Data.Gold);
+            Assert.Equal(3 + levels, hero.Level);
+            Assert.Equal(gold - bulk, Data.Gold);
             host.Frames(2);
             Assert.Contains("uiHeroCell/levelText: " + string.Format(Localization.Instance.Get("hero_level"), hero.Level), Screen());
         }
@@ -148,10 +152,11 @@ namespace Game.Tests
             Assert.True(Host.Objects("UiSupporterCell")[1].gameObject.activeSelf);
 
             GiveGold(1e5);
+            Do("UiSupporterCell[0].uiMultiButton.OnClickFirstButton");
             int levels = Mathf.Min(supporter.GetUpgradableLevel(Data.Gold), supporter.MaxLevel - supporter.Level);
             Do("UiSupporterCell[0].uiMultiButton.OnClickSecondButton");
-            Assert.Equal(1 + levels, supporter.Level);
-            Assert.Equal(1 + levels, Statistics.LevelUpSupporters);
+            Assert.Equal(2 + levels, supporter.Level);
+            Assert.Equal(2 + levels, Statistics.LevelUpSupporters);
         }
 
         [Fact]

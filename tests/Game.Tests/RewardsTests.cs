@@ -37,6 +37,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void QuittingStampsTheTimeSoAShortAbsenceBringsNoOfflineBonus()
+        {
+            EnterGame();
+            Do("InterfaceController.OnClickOfflineBonusButton");
+            Do("OfflineBonusWindow.OnClickOkButton");
+            // Played for two hours since the bonus was taken, then quit.
+            Data.OfflineTime = DateTime.UtcNow.AddHours(-2).Ticks;
+            Restart();
+            WaitUntil(() => GameController.Instance != null && Enemy != null && Enemy.EnemyStatus == E_EnemyStatus.Alive, 20f);
+            host.Wait(1.1f);
+            Assert.True(Data.GetOfflineTimeSeconds() < 60);
+            Assert.Equal(0, DataCenter.OfflineBonusGold);
+        }
+
+        [Fact]
         public void TheDailyRewardIsPaidOnceADay()
         {
             EnterGame();

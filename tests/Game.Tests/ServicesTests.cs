@@ -111,7 +111,7 @@ namespace Game.Tests
             Server.Settings.News = "The castle opens on Friday";
             LoginVk("vk-token-1");
             Do("InterfaceController.OnClickClansButton");
-            WaitUntil(() => ActiveScene == "Scenes/ClanScene" && !Shown<LoadingWindow>() && ClanController.Instance.PageUiTabs.IsInit, 5f);
+            WaitUntil(() => ActiveScene == "Scenes/ClanScene" && !SceneController.Instance.Preloader.IsActive() && !Shown<LoadingWindow>() && ClanController.Instance.PageUiTabs.IsInit, 5f);
             Do("ClanController.pageUiTabs.OnClickTabButton 4");
             WaitUntil(() => Screen().Contains("contentText: The castle opens on Friday"), 3f);
         }

@@ -111,6 +111,9 @@ namespace Game.Tests
             Assert.Equal(1, failed);
             Assert.False(Shown<LoadingWindow>());
             Assert.Equal(0, Data.CachedCrystals);
+            // No typed line reaches what only the store's payment calls.
+            Assert.StartsWith("! ", Do("GameController.CollectStoreItem 14"));
+            Assert.Equal(0, Data.CachedCrystals);
 
             FakeStore.ApproveNextPurchase();
             Do(cell + ".OnClickBuyButton");

@@ -124,6 +124,8 @@ namespace Game.Tests
             SleepUntil(now.AddSeconds(1.2));
             ReloadGame();
             WaitUntil(() => Shown<EventRewardWindow>(), 3f);
+            foreach (var gift in Data.EventManager.GetEventReward(1).gifts)
+                Assert.Contains("/valueText: " + string.Format(Localization.Instance.Get("gift_currency_" + (int)gift.currency), gift.GetValueDisplay()), Screen());
             Do("EventRewardWindow.OnClickGetButton");
             WaitUntil(() => !Shown<EventRewardWindow>(), 2f);
             Assert.Contains("\"rewards\":[]", Send("events/getRewards", null));
