@@ -77,8 +77,8 @@ public class AdsController : SingletonMonoBehaviour<AdsController> {
 
 		// 광고에 뻑나고 에러뜨는걸 숨겨주기 위해 명시.
 		Appodeal.setLogLevel(Appodeal.LogLevel.None);
-        // Only interstitial and non-skippable video are requested here; the banner is shown separately.
-        Appodeal.initialize(key, Appodeal.INTERSTITIAL | Appodeal.NON_SKIPPABLE_VIDEO);
+        // Only interstitial and rewarded video are requested here; the banner is shown separately.
+        Appodeal.initialize(key, Appodeal.INTERSTITIAL | Appodeal.REWARDED_VIDEO);
 	}
 
 	/// <summary>
@@ -101,7 +101,7 @@ public class AdsController : SingletonMonoBehaviour<AdsController> {
 			}
 		}
 
-        return Appodeal.isLoaded(Appodeal.NON_SKIPPABLE_VIDEO);
+        return Appodeal.isLoaded(Appodeal.REWARDED_VIDEO);
     }
 
     /// <summary>
@@ -157,7 +157,7 @@ public class AdsController : SingletonMonoBehaviour<AdsController> {
 					AdsController.onCompleteVideoResult = value;
 				}
 			});
-            Appodeal.show(Appodeal.NON_SKIPPABLE_VIDEO);
+            Appodeal.show(Appodeal.REWARDED_VIDEO);
 		}
 		else if (completeVideoEvent != null) {
 			// When the cap is reached or no video is loaded, the caller gets false right away and

@@ -1,6 +1,7 @@
 // Stand-in for the Appodeal ads plug-in: it initialises, reports the requested ad types loaded,
 // and on show calls the registered listener as a finished video (or a closed interstitial) would,
-// at the next frame. Banners are plain state.
+// at the next frame. Banners are plain state. The rewarded and the non-skippable video are one ad
+// type here, as on Android: the non-skippable listener hears the rewarded video's end.
 using System;
 using System.Collections.Generic;
 using AppodealAds.Unity.Common;
@@ -37,7 +38,7 @@ namespace AppodealAds.Unity.Api
         public const int BANNER_TOP = 16;
         public const int BANNER_VIEW = 64;
         public const int REWARDED_VIDEO = 128;
-        public const int NON_SKIPPABLE_VIDEO = 256;
+        public const int NON_SKIPPABLE_VIDEO = REWARDED_VIDEO;
         public const int BANNER_HORIZONTAL_CENTER = -1;
 
         public enum LogLevel { None, Debug, Verbose }

@@ -3,10 +3,11 @@
 // Events.cs) and writes {"code":0,"message":"OK","data":{..}} or an error status.
 //
 // HTTP status codes used (the body is {"code":<status>,"message":<text>} as well):
-//   400  bad request: a parameter is missing or malformed, empty chat text, unknown type
+//   400  bad request: a parameter (session_key too) is missing, empty or malformed, empty chat
+//        text, unknown type
 //   401  wrong api_key
 //   402  not enough: the clan's total_rubies do not cover the price (level up, colour, siege)
-//   403  not allowed: no or unknown session_key, not the clan owner, not in a clan, clan closed,
+//   403  not allowed: unknown session_key, not the clan owner, not in a clan, clan closed,
 //        no VK account tied, wrong siege/event phase, no siege attacks left, max clan level
 //   404  not found: user, clan, gift, event, siege, building, application, reward, progress
 //   409  conflict: already in a clan / applied / invited / joined, name taken, gift already
@@ -115,7 +116,7 @@ namespace GameServer
         public Func<UserRec> UserOf;
         UserRec user;
 
-        /// <summary>The user named by session_key; 403 without one.</summary>
+        /// <summary>The user named by session_key; 400 without one, 403 for an unknown one.</summary>
         public UserRec User { get { return user ?? (user = UserOf()); } }
 
         public string Str(string name)

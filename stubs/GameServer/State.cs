@@ -193,7 +193,9 @@ namespace GameServer
         UserRec SessionUser(string key)
         {
             int id;
-            if (string.IsNullOrEmpty(key) || !sessions.TryGetValue(key, out id))
+            if (string.IsNullOrEmpty(key))
+                throw new ApiError(400, "missing session_key");
+            if (!sessions.TryGetValue(key, out id))
                 throw new ApiError(403, "no session");
             var user = users[id];
             user.OnlineLastTime = Unix(Now());

@@ -20,7 +20,9 @@ namespace Game.Tests
             Do("InterfaceController.OnClickSettingsButton");
             Do("SettingsWindow.OnClickSocialLoginButton");
             WaitUntil(() => Shown<MessageWindow>(), 2f);
-            Assert.Contains(Localization.Instance.Get("error_5"), Screen());
+            // A refused sign-in says so in words.
+            Assert.Contains("MessageWindow/messageText: " + Localization.Instance.Get("error_5"), Screen());
+            Assert.DoesNotContain("error_5", Screen());
             Assert.Equal("", User.SocialToken);
             Do("MessageWindow.OnClickOkButton");
 
@@ -114,9 +116,15 @@ namespace Game.Tests
             Do("SettingsWindow.OnClickSocialLoginButton");
             Do("MessageWindow.OnClickOkButton");
             WaitUntil(() => ActiveScene == "Scenes/LoadingScene", 3f);
+            // The chat's poll comes before the new account: the request without a session is not
+            // valid, and OK goes on.
+            ChatController.Instance.QueryMessage();
+            WaitUntil(() => Screen().Contains(Localization.Instance.Get("error_400")) && !SceneController.Instance.Preloader.IsActive(), 3f);
+            Do("MessageWindow.OnClickOkButton");
             WaitUntil(() => User.Id != 0 && User.Id != id, 10f);
             Assert.Equal("", User.SocialToken);
             Assert.Equal(1, Data.HeroData.Level);
+            WaitUntil(() => ActiveScene == "Scenes/GameScene" && GameController.Instance != null, 30f);
         }
 
         [Fact]
@@ -135,6 +143,15 @@ namespace Game.Tests
             host.Frames(3);
             Assert.Contains("409", Send("users/addInviteFriend", "friend_id=501&social_type=0"));
             Assert.Single(Host.Objects("UiInviteFriendCell"), c => c.gameObject.activeInHierarchy);
+
+            // Next time the avatar is read from its cache file.
+            ReloadGame();
+            Do("InterfaceController.OnClickSettingsButton");
+            Do("SettingsWindow.OnClickInviteFriendsButton");
+            WaitUntil(() => Host.Objects("UiInviteFriendCell").Any(c => c.gameObject.activeInHierarchy), 3f);
+            var bob = Host.Objects("UiInviteFriendCell").First(c => c.gameObject.activeInHierarchy);
+            var cached = System.IO.Directory.GetFiles(System.IO.Path.Combine(Application.persistentDataPath, "cache")).Select(System.IO.Path.GetFileName);
+            WaitUntil(() => cached.Contains(Builder.Get<UnityEngine.UI.RawImage>(bob, "iconRawImage").texture?.name), 3f);
         }
 
         [Fact]

@@ -175,7 +175,8 @@ namespace Game.Tests
             Assert.True(GameController.Instance.UpgradeSupporterLevel(0, 1));
             var hp = (double)Enemy.Hp;
             host.Wait(1.2f);
-            Assert.True(Enemy.Hp < hp || Statistics.KilledEnemy > 0);
+            // One attack a second, of the supporter's damage.
+            Assert.Equal(hp - DataCenter.Instance.SupporterManager.SupporterData[0].Damage, (double)Enemy.Hp, 6);
 
             DataCenter.Instance.ActiveSkillManager.ActiveSkills[0].Activate();
             DataCenter.Instance.UpdateData(E_EffectType.ActiveSkill, 0);

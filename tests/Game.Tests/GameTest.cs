@@ -51,6 +51,7 @@ namespace Game.Tests
         protected void Restart(string prefsFile = null)
         {
             host.Quit();
+            Assert.Empty(Engine.Exceptions);
             Engine.Reset();
             ObscuredPrefs.CryptoKey = defaultCryptoKey;
             PlayerPrefs.FilePath = prefsFile ?? PlayerPrefs.FilePath;
@@ -225,8 +226,10 @@ namespace Game.Tests
             return Host.Screen();
         }
 
+        /// <summary>A test also fails when the game's code threw during it.</summary>
         public void Dispose()
         {
+            var thrown = Engine.Exceptions.ToList();
             host.Dispose();
             try
             {
@@ -235,6 +238,7 @@ namespace Game.Tests
             catch (IOException)
             {
             }
+            Assert.Empty(thrown);
         }
     }
 }

@@ -134,7 +134,7 @@ namespace Game.Tests
             host.Frames(3);
             Assert.Equal(E_ActiveSkillStatus.Available, skill.Status);
             Assert.Equal(1, AdsController.AdsLimitCount);
-            Assert.Contains(Appodeal.NON_SKIPPABLE_VIDEO, Appodeal.Shown);
+            Assert.Contains(Appodeal.REWARDED_VIDEO, Appodeal.Shown);
         }
 
         [Fact]

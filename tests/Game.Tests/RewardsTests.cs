@@ -58,12 +58,13 @@ namespace Game.Tests
             Do("InterfaceController.OnClickDailyButton");
             Assert.True(Shown<DailyWindow>());
             Assert.Equal(1, WindowManager.Instance.GetWindow<DailyWindow>().UiTabs.ActiveTabIndex);
-            var gifts = Data.GetDailyReward(0).gifts;
+            // The first day pays the gold of the current stage's monsters.
+            double gold = Data.CachedGold;
             Do("UiDailyRewardTabContent.OnClickDailyRewardButton 0");
             WaitUntil(() => Shown<GotGiftWindow>(), 3f);
             Assert.Equal(1, Data.CollectDailyRewardCount);
             Assert.Equal(DateTime.UtcNow.Date, ((long)Data.LastDailyRewardTime).ToDateTime().Date);
-            Assert.True(Data.CachedGold + Data.CachedCrystals + Data.CachedFragments + Data.TimeTravelPotion > 0 || gifts.Length == 0);
+            Assert.Equal(gold + Math.Ceiling(Data.TotalStageMonsterGold(Data.StageManager.CurrentStage)), Data.CachedGold);
 
             Do("GotGiftWindow.OnClickCloseButton");
             Do("UiDailyRewardTabContent.OnClickDailyRewardButton 1");

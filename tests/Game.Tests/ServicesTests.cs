@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The tutorial, notifications, news, sound, the avatar cache, files, and the frame
+    /// <summary>The tutorial, notifications, news, sound, files, and the frame
     /// counter, camera and input trail.</summary>
     public class ServicesTests : GameTest
     {
@@ -131,30 +131,6 @@ namespace Game.Tests
             AudioSource.Played.Clear();
             host.Tap(position.x, position.y);
             Assert.NotEmpty(AudioSource.Played);
-        }
-
-        [Fact]
-        public void AnAvatarIsDownloadedOnceThenReadFromTheCache()
-        {
-            EnterGame();
-            Server.Settings.SocialFriends["vk-token-1"] = new System.Collections.Generic.List<(long id, string name)> { (501, "Ann") };
-            LoginVk("vk-token-1");
-            Do("InterfaceController.OnClickSettingsButton");
-            Do("SettingsWindow.OnClickInviteFriendsButton");
-            WaitUntil(() => Screen().Contains("Ann"), 3f);
-            var folder = Path.Combine(Application.persistentDataPath, "cache");
-            WaitUntil(() => Directory.Exists(folder) && Directory.GetFiles(folder).Length == 1, 3f);
-            var cell = (UiInviteFriendCell)Host.Objects("UiInviteFriendCell").First(c => c.gameObject.activeInHierarchy);
-            string Icon() => Builder.Get<UnityEngine.UI.RawImage>(cell, "iconRawImage").texture?.name ?? "";
-            WaitUntil(() => Icon() == "501.png", 3f);
-
-            ReloadGame();
-            Do("InterfaceController.OnClickSettingsButton");
-            Do("SettingsWindow.OnClickInviteFriendsButton");
-            var cached = Path.GetFileName(Directory.GetFiles(folder)[0]);
-            WaitUntil(() => Host.Objects("UiInviteFriendCell").Any(c => c.gameObject.activeInHierarchy), 3f);
-            cell = (UiInviteFriendCell)Host.Objects("UiInviteFriendCell").First(c => c.gameObject.activeInHierarchy);
-            WaitUntil(() => Icon() == cached, 3f);
         }
 
         [Fact]

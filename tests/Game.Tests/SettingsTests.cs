@@ -70,7 +70,6 @@ namespace Game.Tests
             // The cover takes a second click: the scene loads once.
             Assert.Contains("preloader", Do("SettingsWindow.OnClickLanguageButton"));
             WaitUntil(() => !SceneController.Instance.Preloader.IsActive() && GameController.Instance != null, 5f);
-            Assert.Empty(Engine.Exceptions);
             host.Frames(2);
             Assert.Equal(SystemLanguage.Korean, Localization.Instance.Language);
             Assert.Contains("uiHeroCell/nameText: " + Localization.Instance.Get("hero_name"), Screen());

@@ -79,10 +79,12 @@ namespace Game.Tests
             int clan = CreateClan("Wolves");
             Server.AddClanGift(clan, 1);
             var gift = Data.ClanGiftManager.GetClanGift(1).gifts[0];
+            Assert.Equal(E_GiftCurrency.Crystals, gift.currency);
             ReloadGame();
             WaitUntil(() => Shown<GiftWindow>(), 3f);
             Do("GiftWindow.OnClickGetButton");
             WaitUntil(() => !Shown<GiftWindow>(), 2f);
+            Assert.Equal((long)gift.value, Data.CachedCrystals);
             Assert.Contains("\"clan_gift_type\":0", Send("clans/members/getClanGift", null));
         }
 
