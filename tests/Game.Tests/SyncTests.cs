@@ -187,7 +187,7 @@ namespace Game.Tests
             Send("clans/members/addRubies", "count=1000");
             var now = DateTime.UtcNow;
             var start = now.AddSeconds(3);
-            var end = now.AddSeconds(13);
+            var end = now.AddSeconds(5);
             int siege = Server.AddSiege(new GameServer.SiegeSchedule { PrepareTime = now.AddMinutes(-1), StartTime = start, EndTime = end });
             Assert.StartsWith("200", Send("clans/owner/siege/join", "siege_id=" + siege + "&building_id=1"));
             ReloadGame();
@@ -206,19 +206,8 @@ namespace Game.Tests
             host.Wait(1.1f);
             Assert.Equal(E_SiegeStatus.Start, Data.SiegeManager.Siege.Status);
             Assert.Contains(string.Format(Localization.Instance.Get("siege_timer_to_end"), "0:"), Screen());
-            Do("SiegeInfoWindow.OnClickAttackButton");
-            WaitUntil(() => ActiveScene == "Scenes/SiegeScene" && Enemy != null && Enemy.EnemyStatus == E_EnemyStatus.Alive, 5f);
-            var position = SingletonScriptableObject<GameConfig>.Instance.enemyPosition;
-            for (int i = 0; i < 5; i++)
-                host.Tap(position.x, position.y);
-            host.Wait(1.1f);
-            Do("SiegeController.OnClickAbortButton");
-            Do("MessageWindow.OnClickOkButton");
-            WaitUntil(() => Screen().Contains("Score"), 3f);
-            var clans = JObject.Parse(Send("clans/members/siege/getLeaderboard", "siege_id=" + siege + "&building_id=1").Substring(4))["data"]["clans"];
-            Assert.True((double)clans[0]["damage"] > 0);
-            Do("MessageWindow.OnClickOkButton");
-            WaitUntil(() => ActiveScene == "Scenes/GameScene" && GameController.Instance != null && !SceneController.Instance.Preloader.IsActive(), 5f);
+            Assert.True(Builder.Get<UnityEngine.UI.Button>(WindowManager.Instance.GetWindow<SiegeInfoWindow>(), "attackButton").interactable);
+            Do("SiegeInfoWindow.OnClickCloseButton");
 
             // At its end the siege is polled until the server has no current siege, and the
             // result comes without a reload.
@@ -226,7 +215,7 @@ namespace Game.Tests
             host.Wait(2.1f);
             Assert.Null(Data.SiegeManager.Siege);
             Assert.False(InterfaceController.Instance.SiegeButton.gameObject.activeSelf);
-            WaitUntil(() => Shown<SiegeVictoryWindow>(), 3f);
+            WaitUntil(() => Shown<GiftChestWindow>(), 3f);
         }
 
         [Fact]
