@@ -85,7 +85,7 @@ namespace Game.Tests
             Do("OfflineBonusWindow.OnClickOkButton");
             GiveGold(100);
             Do("InterfaceController.menuTabs.OnClickTabButton 0");
-            Do("UiSupporterCell[0].OnClickUpgradeButton");
+            Do("UiSupporterCell[0].uiMultiButton.OnClickFirstButton");
             ObjectManager.Instance.Supporters[0].Die(600f);
             var config = SingletonScriptableObject<GameConfig>.Instance;
 
