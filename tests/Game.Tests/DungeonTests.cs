@@ -38,6 +38,11 @@ namespace Game.Tests
             Do("ClanController.pageUiTabs.OnClickTabButton 3");
             host.Wait(1.1f);
             Assert.DoesNotContain("Enter", Screen());
+            long rollback = DungeonManager.RollbackDateTime;
+            Assert.Contains("! attackButton can't be clicked", Do("UiDungeonTabContent.OnClickAttackDungeonButton"));
+            host.Wait(0.5f);
+            Assert.Equal(rollback, DungeonManager.RollbackDateTime);
+            Assert.Equal("Scenes/ClanScene", ActiveScene);
             DungeonManager.RollbackDateTime = DateTime.UtcNow.Ticks;
             host.Wait(1.1f);
             Assert.Contains("Enter", Screen());
