@@ -145,6 +145,7 @@ public class ActiveSkill : ScriptableObject
         RollbackDateTime = 0;
 
         status = E_ActiveSkillStatus.Unavailable;
+        TimeManager.onTimeHightUpdate -= OnRollbackUpdate;
 
         if (timer != null)
         {

@@ -71,6 +71,7 @@ public class CheatController : SingletonMonoBehaviour<CheatController> {
     {
 		// 치팅 방지 관련 이벤트를 연결.
 		ObscuredCheatingDetector.StartDetection(OnObscuredDetected);
+		InjectionDetector.StartDetection(OnInjectionDetected);
     }
 
 	private void OnObscuredDetected() {

@@ -600,7 +600,7 @@ public class DataCenter : SingletonResources<DataCenter>
         // Damage used for the offline estimate is supporter damage plus hero damage weighted by
         // the critical chance. With a critical chance of 0.2, the hero contributes 0.2 of the
         // critical value plus 0.8 of the plain value.
-        double increasedGold = totalSupportersDamage + (CurrentHeroDamage * CriticalDamageModifierRandom * CriticalChance + CurrentHeroDamage * (1f - CriticalChance));
+        double increasedGold = totalSupportersDamage + (CurrentHeroDamage * CriticalDamageModifier * CriticalChance + CurrentHeroDamage * (1f - CriticalChance));
         double hp = SingletonScriptableObject<GameConfig>.Instance.GetEnemyHp(stageManager.CurrentStage);
         double gold = SingletonScriptableObject<GameConfig>.Instance.GetEnemyGold(stageManager.CurrentStage, hp) * GoldModifier;
 
@@ -1355,6 +1355,7 @@ public class DataCenter : SingletonResources<DataCenter>
 
             case E_EffectType.BossDamage:
                 UpdateSupporters();
+                UpdateTotalSupportersDamage();
                 UpdateHero();
                 break;
 

@@ -13,6 +13,7 @@ public class DropController : MonoBehaviour
 
     private void OnEnable()
     {
+        Instance = this;
         TimeManager.onTimeMidleUpdate += AutoCollect;
     }
 

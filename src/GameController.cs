@@ -63,6 +63,7 @@ public class GameController : MonoBehaviour {
   Coroutine networkProcessCoroutine;
 
 	void OnEnable () {
+    Instance = this;
     TimeManager.onEverySecondUpdate += UpdateEverySecond;
 
     PurchaseHandler.onPurchaseFailed += OnPurchaseFailed;

@@ -68,6 +68,7 @@ public class InterfaceController : MonoBehaviour
     /// </summary>
     private void OnEnable()
     {
+        Instance = this;
         GameController.onTotalDPSUpdated += OnTotalDPSUpdated;
         GameController.onGoldChanged += OnGoldChanged;
         GameController.onCrystalsChanged += OnCrystalsChanged;

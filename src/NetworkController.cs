@@ -1428,9 +1428,9 @@ public class NetworkController : SingletonMonoBehaviour<NetworkController>
 			var responseBody = JsonUtility.FromJson<Response.TimeBody>(request.downloadHandler.text);
 
             DateTime dateTime;
-            // A null format provider means the current culture's calendar is used.
+            // The invariant culture reads the Gregorian date on every device.
             // DateTimeStyles.None leaves Kind as Unspecified, so the result carries no time zone.
-            if (!DateTime.TryParseExact(responseBody.data.time, "yyyy-MM-ddTHH:mm:ss", null, System.Globalization.DateTimeStyles.None, out dateTime))
+            if (!DateTime.TryParseExact(responseBody.data.time, "yyyy-MM-ddTHH:mm:ss", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out dateTime))
             {
                 // A parse failure is reported with code 1 and the raw text. Code 1 cannot be an
                 // HTTP status, so callers can tell it apart from transport errors.
@@ -1638,8 +1638,8 @@ public class NetworkController : SingletonMonoBehaviour<NetworkController>
     }
 
     /// <summary>
-    /// damage is a double turned into text with the default ToString, so the decimal separator
-    /// follows the device culture.
+    /// damage is a double turned into text with the invariant culture, so the decimal separator
+    /// is a point on every device.
     /// </summary>
     public UnityWebRequest ClansMembersSiegeAttack(int siegeId, double damage, 
         Action success, 
@@ -1648,7 +1648,7 @@ public class NetworkController : SingletonMonoBehaviour<NetworkController>
         var form = new WWWForm();
         form.AddField("session_key", User.SessionKey);
         form.AddField("siege_id", siegeId);
-        form.AddField("damage", damage.ToString());
+        form.AddField("damage", damage.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
         var request = UnityWebRequest.Post(
             $"{SingletonScriptableObject<GameConfig>.Instance.apiUrl}clans/members/siege/attack?api_key={SingletonScriptableObject<GameConfig>.Instance.apiKey}",

@@ -22,6 +22,7 @@ public class NoticeController : MonoBehaviour
 
     private void OnEnable()
     {
+        Instance = this;
         GameController.onGoldChanged += OnGoldChanged;
         GameController.onCollectAchievementReward += OnCollectAchievementReward;
         AchievementManager.onAchievementComplete += OnAchievementComplete;

@@ -12,7 +12,7 @@ public class Rotation : MonoBehaviour
     }
     void Update()
     {
-        factor += Time.fixedDeltaTime;
+        factor += Time.unscaledDeltaTime;
         if (factor >= deltaTime)
         {
             transform.Rotate(0, 0, angle);

@@ -13,7 +13,7 @@ public class Scale : MonoBehaviour
     }
     void Update()
     {
-        factor += Time.fixedDeltaTime * speed;
+        factor += Time.unscaledDeltaTime * speed;
         if (factor >= 1)
             factor = 0;
         transform.localScale = Vector3.one * scaleCurve.Evaluate(factor);

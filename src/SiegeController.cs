@@ -315,6 +315,7 @@ public class SiegeController : SingletonMonoBehaviour<SiegeController>
 		// 재화가 충분한지 체크합니다.
 		if (DataCenter.Instance.Crystals >= price)
 		{
+			DataCenter.Instance.Crystals -= price;
 			ObjectManager.Instance.Supporters[id].Recover();
 			DataCenter.Instance.UpdateSupporterRelatedData(id);
 

@@ -29,14 +29,19 @@ public class UiActiveSkillView : MonoBehaviour
     private void OnEnable()
     {
         AdsController.onVideoAvailableChanged += OnVideoAvailabilityChanged;
+
+        // Listens to the skill again when enabled after Init.
+        if (activeSkill != null)
+            Init(activeSkill);
     }
 
     private void OnDisable()
     {
         AdsController.onVideoAvailableChanged -= OnVideoAvailabilityChanged;
 
-        // Clears the skill's callbacks so it stops writing into this view while it is disabled.
-        // This assumes Init already ran; otherwise activeSkill is null and these lines throw.
+        // Clears the skill's callbacks so it stops writing into this view while it is disabled;
+        // OnEnable sets them again. This assumes Init already ran; otherwise activeSkill is null
+        // and these lines throw.
         activeSkill.onChangeStatus = null;
         activeSkill.onDurationTimerUpdate = null;
         activeSkill.onRollbackUpdate = null;

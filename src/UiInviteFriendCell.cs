@@ -27,6 +27,8 @@ public class UiInviteFriendCell : MonoBehaviour
         // Clears the previous icon so a reused cell does not show the last friend's picture while
         // the new one loads.
         iconRawImage.texture = null;
+        // Stops the previous friend's icon load, so it cannot land on this row.
+        StopAllCoroutines();
 
         // StartCoroutine fails on an inactive object, so an inactive cell simply keeps no icon.
         if (!string.IsNullOrEmpty(iconUrl) && gameObject.activeInHierarchy)

@@ -67,9 +67,9 @@ public class UiPreloader : MonoBehaviour
         float factor = 0;
         while (factor < 1)
         {
-            // Advances by speed * fixedDeltaTime each rendered frame, so duration is about
-            // 1/(speed*fixedDeltaTime) frames. speed must be positive or the loop never ends.
-            factor += speed * Time.fixedDeltaTime;
+            // Advances by speed * unscaledDeltaTime each rendered frame, so duration is about
+            // 1/speed seconds, game pauses included. speed must be positive or the loop never ends.
+            factor += speed * Time.unscaledDeltaTime;
             image.color = Color.Lerp(outColor, inColor, factor);
             yield return null;
         }
@@ -89,7 +89,7 @@ public class UiPreloader : MonoBehaviour
         float factor = 0;
         while (factor < 1)
         {
-            factor += speed * Time.fixedDeltaTime;
+            factor += speed * Time.unscaledDeltaTime;
             image.color = Color.Lerp(inColor, outColor, factor);
             yield return null;
         }
@@ -99,7 +99,8 @@ public class UiPreloader : MonoBehaviour
             onEndOutAnimation.Invoke();
         }
         onEndOutAnimation = null;
-        // Hidden only after the fade-out handler has run.
-        gameObject.SetActive(false);
+        // Hidden only after the fade-out handler has run, unless the handler started another fade.
+        if (animationCoroutine == null)
+            gameObject.SetActive(false);
     }
 }

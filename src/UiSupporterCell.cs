@@ -320,6 +320,12 @@ public class UiSupporterCell : UiScrollCell
 		InterfaceController.Instance.ShowSupporterWindow(supporterData.id);
 	}
 
+	void OnDestroy()
+	{
+		if (supporterData != null)
+			supporterData.onDeadTimerUpdate -= OnDeadTimerUpdate;
+	}
+
 	void OnDeadTimerUpdate(float deadTime)
 	{
 		// The timer callback can arrive after the row's text object has been destroyed.

@@ -153,14 +153,14 @@ public class WeakPointGenerator : MonoBehaviour
 
 	private IEnumerator Generator()
 	{
-		// Read only once when generation starts, so later stage or skill changes take effect only
-		// after a restart.
 		float probability = GetProbability();
 
 		while (isGenerate)
 		{
-			// Rolls once per second while nothing is showing.
+			// Rolls once per second while nothing is showing, with the chance of the current stage
+			// and skills.
 			yield return new WaitForSeconds(1.0f);
+			probability = GetProbability();
 
 			if (!weakPoint.IsShow)
 			{
