@@ -97,7 +97,6 @@ public class Enemy : MonoBehaviour
             // baseSupporterDeathChance times whole hundreds of stages, capped at 0.2 before the
             // artifact modifier. Below stage 100 it is zero.
             bossTimer = new Timer(DataCenter.Instance.BossTime, OnBossTimerComplete, OnBossTimerUpdate, false);
-            isKillSupporter = false;
 
             if(!DataCenter.Instance.IsGuardianShield)
             {

@@ -149,11 +149,11 @@ namespace GameServer
             return (int)v;
         }
 
-        /// <summary>The game writes doubles with the current culture: both '.' and ',' are read.</summary>
+        /// <summary>A double written with the invariant culture ('.' as the decimal point).</summary>
         public double Double(string name)
         {
             double v;
-            string s = Str(name).Trim().Replace(',', '.');
+            string s = Str(name).Trim();
             if (!double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out v) || double.IsNaN(v) || double.IsInfinity(v))
                 throw new ApiError(400, "bad " + name);
             return v;

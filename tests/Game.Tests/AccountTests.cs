@@ -112,10 +112,19 @@ namespace Game.Tests
             LoginVk("vk-token-1");
             int id = User.Id;
             HeroLevel(30);
+            // A skill cooling down is wiped with the rest and stays locked.
+            var skill = Data.ActiveSkillManager.ActiveSkills[3];
+            Data.Gold = skill.Price;
+            Assert.True(GameController.Instance.UpgradeActiveSkill(3));
+            Do("UiActiveSkillView[3].OnClickButton");
+            host.Wait(skill.Duration + 1f);
+            Assert.Equal(E_ActiveSkillStatus.Rollback, skill.Status);
             Do("InterfaceController.OnClickSettingsButton");
             Do("SettingsWindow.OnClickSocialLoginButton");
             Do("MessageWindow.OnClickOkButton");
             WaitUntil(() => ActiveScene == "Scenes/LoadingScene", 3f);
+            host.Wait(1f);
+            Assert.Equal(E_ActiveSkillStatus.Unavailable, skill.Status);
             // The chat's poll comes before the new account: the request without a session is not
             // valid, and OK goes on.
             ChatController.Instance.QueryMessage();

@@ -53,6 +53,14 @@ namespace Game.Tests
             RunningEvent(E_EventType.Stage);
             ReloadGame();
             host.Wait(1f);
+            // Until the player joins, the button pulses in real time, whatever the frame rate.
+            var scale = Builder.Get<Scale>(InterfaceController.Instance.EventButton, "scale");
+            Assert.True(scale.enabled);
+            Builder.Set(scale, "scaleCurve", new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1)));
+            Builder.Set(scale, "speed", 1f);
+            Builder.Set(scale, "factor", 0f);
+            host.Wait(0.5f);
+            Assert.Equal(0.5f, scale.transform.localScale.x, 1);
             Do("InterfaceController.OnClickEventButton");
             Do("EventWindow.OnClickButton");
             Assert.Contains(Localization.Instance.Get("msg_event_need_social"), Screen());

@@ -81,6 +81,16 @@ namespace Game.Tests
             host.Tap(at.x, at.y);
             Assert.Equal(1, Statistics.WeakPointHit);
             Assert.True(Enemy.Hp < hp);
+
+            // Each roll takes the chance of the moment: none of its own, then the weak-point skill's.
+            SingletonScriptableObject<GameConfig>.Instance.baseWeakPointProbability = 0f;
+            WaitUntil(() => !weakPoint.IsShow, 10f);
+            host.Wait(2f);
+            Assert.False(weakPoint.IsShow);
+            DataCenter.Instance.Gold = DataCenter.Instance.ActiveSkillManager.ActiveSkills[2].Price;
+            Assert.True(GameController.Instance.UpgradeActiveSkill(2));
+            Do("UiActiveSkillView[2].OnClickButton");
+            WaitUntil(() => weakPoint.IsShow, 1.1f);
         }
 
         [Fact]

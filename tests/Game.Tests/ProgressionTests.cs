@@ -186,6 +186,31 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ABossDamagePassiveCountsAtOnceInTheSupportersDamageOnABoss()
+        {
+            EnterGame();
+            Data.StageManager.CurrentStage = 500;
+            Data.StageManager.CurrentEnemyNumber = Data.StageManager.EnemyCountInStage + 1;
+            TapUntilDead();
+            WaitUntil(() => Enemy.EnemyType == E_EnemyType.Boss && Enemy.EnemyStatus == E_EnemyStatus.Alive, 5f);
+            Data.Gold = 1e30;
+            for (int id = 0; id <= 3; id++)
+                GameController.Instance.UpgradeSupporterLevel(id, Data.SupporterManager.SupporterData[id].MaxLevel);
+            host.Frames(2);
+            Do("UiTabs.OnClickTabButton 0");
+            host.Frames(2);
+            var supporter = Data.SupporterManager.SupporterData[3];
+            int bossDamagePassive = System.Array.IndexOf(supporter.passiveSkillIds, 8);
+            for (int i = 0; i <= bossDamagePassive; i++)
+            {
+                Do("UiSupporterCell[3].uiMultiButton.OnClickFirstButton");
+                host.Frames(2);
+            }
+            Assert.True(supporter.IsOpenPassiveSkill(bossDamagePassive));
+            Assert.Equal(Data.SupporterManager.SupporterData.Where(s => s.IsAvaliable && s.IsAlive).Sum(s => (double)s.BossDamage), Data.CurrentSupportsDamage);
+        }
+
+        [Fact]
         public void TheSupporterWindowShowsItsPassiveSkills()
         {
             EnterGame();

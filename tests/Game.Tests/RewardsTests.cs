@@ -16,12 +16,19 @@ namespace Game.Tests
         public void TimeAwayShowsTheOfflineBonusAndItsWindowPaysIt()
         {
             EnterGame();
+            // The first entry's bonus (no time stamped yet) is put aside: two hours away count.
+            DataCenter.OfflineBonusGold = 0;
             Do("pause");
             Data.OfflineTime = DateTime.UtcNow.AddHours(-2).Ticks;
             Do("resume");
             host.Wait(1.1f);
             Assert.True(DataCenter.OfflineBonusGold > 0);
             double bonus = DataCenter.OfflineBonusGold;
+            // The hero's hits count as critical by the critical chance, at the critical modifier.
+            var config = SingletonScriptableObject<GameConfig>.Instance;
+            double hp = config.GetEnemyHp(Data.StageManager.CurrentStage);
+            double damage = Data.CurrentSupportsDamage + Data.CurrentHeroDamage * (Data.CriticalChance * Data.CriticalDamageModifier + 1 - Data.CriticalChance);
+            Assert.Equal(1, bonus / (config.GetEnemyGold(Data.StageManager.CurrentStage, hp) * Data.GoldModifier * 7200 / (hp / damage + 0.5)), 3);
             Assert.True(Get<UnityEngine.UI.Button>(InterfaceController.Instance, "offlineBonusButton").gameObject.activeSelf);
 
             Do("InterfaceController.OnClickOfflineBonusButton");

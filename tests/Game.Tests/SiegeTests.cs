@@ -145,9 +145,19 @@ namespace Game.Tests
             for (int i = 0; i < 5; i++)
                 host.Tap(position.x, position.y);
             host.Wait(1.1f);
-            Do("SiegeController.OnClickAbortButton");
-            Do("MessageWindow.OnClickOkButton");
-            WaitUntil(() => Screen().Contains("Score"), 3f);
+            // A device with a decimal comma sends the score all the same.
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                Do("SiegeController.OnClickAbortButton");
+                Do("MessageWindow.OnClickOkButton");
+                WaitUntil(() => Screen().Contains("Score"), 3f);
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
             var members = JObject.Parse(Send("clans/members/siege/getLeaderboard", "siege_id=" + siege + "&building_id=1").Substring(4))["data"]["members"];
             Assert.True((double)members[0]["damage"] > 0);
 
