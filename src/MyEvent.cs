@@ -38,9 +38,9 @@ public class MyEvent
     }
 
     /// <summary>
-    /// The times go through DateTime.Parse with the current culture, and a bad string throws here.
+    /// The times go through DateTime.Parse with the invariant culture, and a bad string throws here.
     /// </summary>
-    public MyEvent(Response.Event value) : this(value.event_id, value.event_type, value.is_member, value.status, DateTime.Parse(value.start_time), DateTime.Parse(value.end_time)) { }
+    public MyEvent(Response.Event value) : this(value.event_id, value.event_type, value.is_member, value.status, DateTime.Parse(value.start_time, System.Globalization.CultureInfo.InvariantCulture), DateTime.Parse(value.end_time, System.Globalization.CultureInfo.InvariantCulture)) { }
     public MyEvent(int id, E_EventType eventType, bool isMemeber, E_EventStatus eventStatus, DateTime startTime, DateTime endTime)
     {
         Id = id;
