@@ -114,8 +114,7 @@ namespace Game.Tests
             HeroLevel(30);
             // A skill cooling down is wiped with the rest and stays locked.
             var skill = Data.ActiveSkillManager.ActiveSkills[3];
-            Data.Gold = skill.Price;
-            Assert.True(GameController.Instance.UpgradeActiveSkill(3));
+            Unlock(3);
             Do("UiActiveSkillView[3].OnClickButton");
             host.Wait(skill.Duration + 1f);
             Assert.Equal(E_ActiveSkillStatus.Rollback, skill.Status);

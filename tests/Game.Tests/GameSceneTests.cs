@@ -87,8 +87,7 @@ namespace Game.Tests
             WaitUntil(() => !weakPoint.IsShow, 10f);
             host.Wait(2f);
             Assert.False(weakPoint.IsShow);
-            DataCenter.Instance.Gold = DataCenter.Instance.ActiveSkillManager.ActiveSkills[2].Price;
-            Assert.True(GameController.Instance.UpgradeActiveSkill(2));
+            Unlock(2);
             Do("UiActiveSkillView[2].OnClickButton");
             WaitUntil(() => weakPoint.IsShow, 1.1f);
         }

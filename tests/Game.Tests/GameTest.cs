@@ -129,6 +129,13 @@ namespace Game.Tests
             host.Wait(1.1f);
         }
 
+        /// <summary>Unlocks an active skill with just its price in gold.</summary>
+        protected static void Unlock(int id)
+        {
+            DataCenter.Instance.Gold = DataCenter.Instance.ActiveSkillManager.ActiveSkills[id].Price;
+            Assert.True(GameController.Instance.UpgradeActiveSkill(id));
+        }
+
         protected void GiveFragments(long fragments)
         {
             DataCenter.Instance.CachedFragments += fragments;

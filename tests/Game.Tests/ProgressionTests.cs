@@ -65,12 +65,6 @@ namespace Game.Tests
             Assert.Equal(1, next.Level);
         }
 
-        static void Unlock(int id)
-        {
-            Data.Gold = Data.ActiveSkillManager.ActiveSkills[id].Price;
-            Assert.True(GameController.Instance.UpgradeActiveSkill(id));
-        }
-
         [Fact]
         public void EachActiveSkillWorksForItsDurationThenCoolsDown()
         {
