@@ -600,7 +600,7 @@ public class DataCenter : SingletonResources<DataCenter>
         // Damage used for the offline estimate is supporter damage plus hero damage weighted by
         // the critical chance. With a critical chance of 0.2, the hero contributes 0.2 of the
         // critical value plus 0.8 of the plain value.
-        double increasedGold = totalSupportersDamage + (CurrentHeroDamage * CriticalDamageModifier * CriticalChance + CurrentHeroDamage * (1f - CriticalChance));
+        double damage = totalSupportersDamage + (CurrentHeroDamage * CriticalDamageModifier * CriticalChance + CurrentHeroDamage * (1f - CriticalChance));
         double hp = SingletonScriptableObject<GameConfig>.Instance.GetEnemyHp(stageManager.CurrentStage);
         double gold = SingletonScriptableObject<GameConfig>.Instance.GetEnemyGold(stageManager.CurrentStage, hp) * GoldModifier;
 
@@ -608,7 +608,7 @@ public class DataCenter : SingletonResources<DataCenter>
         // offline time. A kill is taken to last hp / damage seconds plus a fixed half second.
         // Example: hp 1000 at 100 damage gives 10.5 s per kill, so 3600 s earns about 342.9 times
         // the enemy gold.
-        return gold * Math.Min(offlineDuration, SingletonScriptableObject<GameConfig>.Instance.offlineTimeLimit) / (hp / increasedGold + 0.5);
+        return gold * Math.Min(offlineDuration, SingletonScriptableObject<GameConfig>.Instance.offlineTimeLimit) / (hp / damage + 0.5);
     }
 
     public double TotalStageMonsterGold(int stage)

@@ -34,11 +34,11 @@ public class DropController : MonoBehaviour
     /// </summary>
     public void Drop(E_Currency currency, double value, int count, Vector3 position, double residue = 0.0)
     {
-        Drop dropDrop;
+        Drop drop;
         for (int a = 0; a < count; a++)
         {
-            dropDrop = ObjectPool.Spawn(dropPrefab, position).GetComponent<Drop>();
-            dropDrop.Init(currency, a == 0 ? value + residue : value, new Vector2(Random.Range(-1.0f, 1.0f), Random.Range(1.7f, 3.0f)));
+            drop = ObjectPool.Spawn(dropPrefab, position).GetComponent<Drop>();
+            drop.Init(currency, a == 0 ? value + residue : value, new Vector2(Random.Range(-1.0f, 1.0f), Random.Range(1.7f, 3.0f)));
         }
     }
 

@@ -54,10 +54,10 @@ public class Enemy : MonoBehaviour
     public void Awake()
     {
         SpriteRenderer[] spriteRenderers = this.GetComponentsInChildren<SpriteRenderer>(true);
-        int id = SortingLayer.NameToID(sortingLayerName);
+        int sortingLayerId = SortingLayer.NameToID(sortingLayerName);
         foreach (SpriteRenderer spriteRenderer in spriteRenderers)
         {
-            spriteRenderer.sortingLayerID = id;
+            spriteRenderer.sortingLayerID = sortingLayerId;
             spriteRenderer.sortingOrder = 1;
         }
     }

@@ -286,12 +286,12 @@ public class EventWindow : Window
         switch (currEvent.EventStatus)
         {
             case E_EventStatus.Wait:
-                TimeSpan timeSpan0 = currEvent.StartTime.Subtract(DateTime.UtcNow);
-                timerText.text = timeSpan0.TotalSeconds.ToTimeFormat();
+                TimeSpan timeToStart = currEvent.StartTime.Subtract(DateTime.UtcNow);
+                timerText.text = timeToStart.TotalSeconds.ToTimeFormat();
                 break;
             case E_EventStatus.Start:
-                TimeSpan timeSpan1 = currEvent.EndTime.Subtract(DateTime.UtcNow);
-                timerText.text = timeSpan1.TotalSeconds.ToTimeFormat();
+                TimeSpan timeToEnd = currEvent.EndTime.Subtract(DateTime.UtcNow);
+                timerText.text = timeToEnd.TotalSeconds.ToTimeFormat();
                 break;
             case E_EventStatus.End:
                 timerText.text = SystemExtensions.ToTimeFormat(0);

@@ -1702,28 +1702,28 @@ public class GameController : MonoBehaviour {
 		else {
 			// The pickup count depends on the enemy type: 2–4 for normal enemies, 5–7 for bosses
 			// and 8–13 for chests. Other types use 1.
-			int killedEnemyCount = 1;
+			int dropCount = 1;
 			switch (enemy.EnemyType) {
 				case E_EnemyType.Normal:
-					killedEnemyCount = UnityEngine.Random.Range (2, 5);
+					dropCount = UnityEngine.Random.Range (2, 5);
 					break;
 				case E_EnemyType.Boss:
 					AudioManager.Instance.PlaySound ("Sounds/BossDead");
 					ObjectPool.Spawn (victoryInscriptionPrefab, SingletonScriptableObject<GameConfig>.Instance.inscriptionPosition);
-					killedEnemyCount = UnityEngine.Random.Range (5, 8);
+					dropCount = UnityEngine.Random.Range (5, 8);
 					break;
 				case E_EnemyType.Chest:
-					killedEnemyCount = UnityEngine.Random.Range (8, 14);
+					dropCount = UnityEngine.Random.Range (8, 14);
 					break;
 				}
 
 			// An enemy worth little gold drops fewer pieces. For example, 3 gold gives at most 3
 			// pieces.
-			if (enemy.Gold < killedEnemyCount) {
-				killedEnemyCount = (int)enemy.Gold;
+			if (enemy.Gold < dropCount) {
+				dropCount = (int)enemy.Gold;
 			}
 
-			DropGold (enemy.Gold, killedEnemyCount);
+			DropGold (enemy.Gold, dropCount);
 		}
 
 		// Попытка выдать лайк

@@ -358,12 +358,12 @@ public class SiegeController : SingletonMonoBehaviour<SiegeController>
         {
 			// Whole decades of the damage become the integer part and the rounded leading digit
 			// becomes the tenth, e.g. 34500 gives 4 + 3/10 = 4.3.
-			int numberTen = (int)System.Math.Log10(number);
+			int exponent = (int)System.Math.Log10(number);
 			// The leading mantissa can round up to 10, e.g. 96000 gives 4 + 10/10 = 5.0, the same
 			// score as 100000.
-			int numberHundred = Mathf.RoundToInt((float)(number / System.Math.Pow(10, numberTen)));
+			int leadingDigit = Mathf.RoundToInt((float)(number / System.Math.Pow(10, exponent)));
 
-            float result = numberTen + (numberHundred / 10.0f);
+            float result = exponent + (leadingDigit / 10.0f);
 			return result;
         }
 

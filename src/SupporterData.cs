@@ -158,15 +158,15 @@ public class SupporterData : ScriptableObject
 
         while ((up - low) > 1)
         {
-            int weight = (up + low) / 2;
+            int mid = (up + low) / 2;
 
-            if (GetPrice(weight) > currency)
+            if (GetPrice(mid) > currency)
             {
-                up = weight;
+                up = mid;
             }
             else
             {
-                low = weight;
+                low = mid;
             }
         }
 

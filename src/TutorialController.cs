@@ -291,10 +291,10 @@ public class TutorialController : SingletonMonoBehaviour<TutorialController>
 			WeakPoint weakPoint = GameController.Instance.WeakPointGenerator.GetWeakPoint();
 			// Viewport coordinates run 0..1, so they work directly as anchors; anchoredPosition 0
 			// then centres the circle on the target.
-			Vector2 screenPoint = CameraController.Instance.currCamera.WorldToViewportPoint(weakPoint.transform.position);
+			Vector2 viewportPoint = CameraController.Instance.currCamera.WorldToViewportPoint(weakPoint.transform.position);
 			buttonRT.gameObject.SetActive(true);
-			buttonRT.anchorMin = screenPoint;
-			buttonRT.anchorMax = screenPoint;
+			buttonRT.anchorMin = viewportPoint;
+			buttonRT.anchorMax = viewportPoint;
 			buttonRT.anchoredPosition = new Vector2(0f, 0f);
 			buttonRT.sizeDelta = new Vector2(210f, 210f);
 			buttonImage.sprite = circleSprite;
@@ -305,7 +305,7 @@ public class TutorialController : SingletonMonoBehaviour<TutorialController>
 				yield return null;
 			}
 			mouthAnimator.enabled = false;
-			uiPoint.SetAnchor(screenPoint, screenPoint);
+			uiPoint.SetAnchor(viewportPoint, viewportPoint);
 			uiPoint.ShowClick(new Vector2(82f, -154f));
 			isClickedButton = false;
 			while(!isClickedButton)
@@ -435,10 +435,10 @@ public class TutorialController : SingletonMonoBehaviour<TutorialController>
 			// Frozen for the same reason as the weak-point step: the robot must stay under the
 			// highlight.
 			Time.timeScale = 0f;
-			screenPoint = CameraController.Instance.currCamera.WorldToViewportPoint(ObjectManager.Instance.Robot.GetPosition());
+			viewportPoint = CameraController.Instance.currCamera.WorldToViewportPoint(ObjectManager.Instance.Robot.GetPosition());
 			buttonRT.gameObject.SetActive(true);
-			buttonRT.anchorMin = screenPoint;
-			buttonRT.anchorMax = screenPoint;
+			buttonRT.anchorMin = viewportPoint;
+			buttonRT.anchorMax = viewportPoint;
 			buttonRT.anchoredPosition = new Vector2(0f, 0f);
 			buttonRT.sizeDelta = new Vector2(210f, 210f);
 			buttonImage.sprite = circleSprite;
@@ -449,7 +449,7 @@ public class TutorialController : SingletonMonoBehaviour<TutorialController>
 				yield return null;
 			}
 			mouthAnimator.enabled = false;
-			uiPoint.SetAnchor(screenPoint, screenPoint);
+			uiPoint.SetAnchor(viewportPoint, viewportPoint);
 			uiPoint.ShowClick(new Vector2(82f, -154f));
 			isClickedButton = false;
 			while(!isClickedButton)

@@ -92,11 +92,11 @@ public class UiArtifactsTabContent : UiTabContent
     
     private void SortingContent(UiArtifactCell[] uiArtifactCells)
     {
-        List<Artifact> owned_artifacts = DataCenter.Instance.ArtifactManager.Artifacts.ToList();
+        List<Artifact> sortedArtifacts = DataCenter.Instance.ArtifactManager.Artifacts.ToList();
 
         // Owned artifacts (Level above 0) come first, and each group is ordered by descending
         // rarity. List.Sort is not stable, so equal rarities may come out in any order.
-        owned_artifacts.Sort((Artifact x, Artifact y) =>
+        sortedArtifacts.Sort((Artifact x, Artifact y) =>
         {
             if (x.Level > 0 && y.Level > 0)
             {
@@ -118,7 +118,7 @@ public class UiArtifactsTabContent : UiTabContent
 
         // Moving each artifact to the last sibling in sorted order leaves the siblings in that
         // order.
-        foreach (Artifact artifact in owned_artifacts)
+        foreach (Artifact artifact in sortedArtifacts)
         {
             uiArtifactCells[artifact.id].UpGameObject();
         }

@@ -50,7 +50,7 @@ public class UiSupporterCell : UiScrollCell
 
 	SupporterData supporterData;
 	/// <summary>
-	/// Levels left before the level cap; UpgradeHero clamps to it, and it is refreshed on every
+	/// Levels left before the level cap; UpgradeSupporter clamps to it, and it is refreshed on every
 	/// UpdateCell.
 	/// </summary>
 	int upgradableLevelToMax;
@@ -263,7 +263,7 @@ public class UiSupporterCell : UiScrollCell
 		}
 	}
 
-	void UpgradeHero(int amount)
+	void UpgradeSupporter(int amount)
 	{
 		// Clamps so a multi-upgrade never goes past the level cap.
 		GameController.Instance.UpgradeSupporterLevel(supporterData.id, Mathf.Min(upgradableLevelToMax, amount));
@@ -274,7 +274,7 @@ public class UiSupporterCell : UiScrollCell
 		switch (currentButtonType)
 		{
 			case E_ButtonType.Upgrade:
-				UpgradeHero(1);
+				UpgradeSupporter(1);
 				break;
 
 			case E_ButtonType.Skill:
@@ -306,11 +306,11 @@ public class UiSupporterCell : UiScrollCell
 		// Repeats the thresholds used for the button text, with gold read again at click time.
 		if (amountX >= 100)
 		{
-			UpgradeHero(100);
+			UpgradeSupporter(100);
 		}
 		else if (amountX >= 10)
 		{
-			UpgradeHero(amountX);
+			UpgradeSupporter(amountX);
 		}
 	}
 
