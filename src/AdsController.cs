@@ -86,11 +86,11 @@ public class AdsController : SingletonMonoBehaviour<AdsController> {
 	/// </summary>
 	public bool IsReady() {
 		// 제한횟수 검증
-		if (AdsLimitCount >= 30) {
+		if (AdsLimitCount >= Config.ADS_LIMIT_MAX) {
 			// Once 30 videos are reached, ads stay unavailable until 3600 seconds after
 			// LastAdsLimit. For example, a cap hit at 10:20 opens again at 11:20.
 			TimeSpan dateDiff = DateTime.UtcNow.Subtract(LastAdsLimit.ToDateTime());
-			if (dateDiff.TotalSeconds >= 3600) {
+			if (dateDiff.TotalSeconds >= Config.ADS_LIMIT_INTERVAL) {
 				// After the hour has passed, the count and the window start are reset together.
 				// The loaded state is then checked below.
 				AdsLimitCount = 0;

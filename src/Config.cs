@@ -33,8 +33,7 @@ public class Config {
 	public const string SCENE_SIEGE_PATH = "Scenes/SiegeScene";
 
 	/// <summary>
-	/// The hourly video cap and its window in seconds. AdsController.IsReady uses the same values
-	/// as literals.
+	/// The hourly video cap and its window in seconds, as AdsController.IsReady checks them.
 	/// </summary>
 	public const int ADS_LIMIT_MAX = 30;
 	public const int ADS_LIMIT_INTERVAL = 3600;   // 1시간

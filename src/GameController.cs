@@ -106,7 +106,7 @@ public class GameController : MonoBehaviour {
   void OnTutorialStepComplete (int value) {
     // At tutorial step 10 the network loop is restarted to do the work it skipped during the
     // tutorial.
-    if (TutorialController.Step == 10) {
+    if (TutorialController.Step == TutorialController.BUTTONS_SHOW_STEP) {
       // Сброс корутины запросов к серверу
       if (networkProcessCoroutine != null) {
         StopCoroutine (networkProcessCoroutine);
@@ -1210,7 +1210,7 @@ public class GameController : MonoBehaviour {
     SingletonResources<DataCenter>.Instance.InGameTodayTime++;
     
     // Если еще идет обучение
-    if (!TutorialController.IsComplete && TutorialController.Step < 10) {
+    if (!TutorialController.IsComplete && TutorialController.Step < TutorialController.BUTTONS_SHOW_STEP) {
       return;
     }
 

@@ -29,7 +29,7 @@ public class Robot : MonoBehaviour
 	void Start()
 	{
 		// Stays hidden until tutorial step 7 is reached or the tutorial is complete.
-		if (!TutorialController.IsComplete && TutorialController.Step < 7)
+		if (!TutorialController.IsComplete && TutorialController.Step < TutorialController.ROBOT_SHOW_STEP)
 		{
 			gameObject.SetActive(false);
 			return;

@@ -12,7 +12,7 @@ public class UiChatTabContent : UiTabContent
 {
 	public Action<int> onClickMessage;
 
-	[SerializeField] private E_ChatType chatType = 0;
+	[SerializeField] private E_ChatType chatType = E_ChatType.World;
 	[SerializeField] private GameObject uiChatCellPrefab = null;
 	[SerializeField] private ScrollRect scrollRect = null;
 	[SerializeField] private Transform contentTransform = null;

@@ -166,7 +166,7 @@ public class WeakPointGenerator : MonoBehaviour
 			{
 				if (Random.value <= probability)
 				{
-					if (TutorialController.IsComplete || TutorialController.Step > 4)
+					if (TutorialController.IsComplete || TutorialController.Step > TutorialController.WEAK_POINT_SHOW_STEP)
 					{
 						GenerateWeakPoint();
 					}
