@@ -201,7 +201,7 @@ public class ActiveSkill : ScriptableObject
         {
             timer.Stop();
         }
-        timer = new Timer(time, new Action(OnDurationTimerComplete), new Action<float, float>(OnDurationTimerUpdate), false);
+        timer = new Timer(time, OnDurationTimerComplete, OnDurationTimerUpdate, false);
     }
 
     void OnDurationTimerComplete()

@@ -1161,7 +1161,7 @@ public class DataCenter : SingletonResources<DataCenter>
             case 12:
             case 19:
             case 26:
-                dailyReward.gifts[0].value = (double)GetTimeTravelBonus(false);
+                dailyReward.gifts[0].value = GetTimeTravelBonus(false);
                 break;
 
             case 6:
@@ -1169,7 +1169,7 @@ public class DataCenter : SingletonResources<DataCenter>
                 break;
 
             case 13:
-                dailyReward.gifts[0].value = (double)GetTimeTravelBonus(false);
+                dailyReward.gifts[0].value = GetTimeTravelBonus(false);
                 break;
 
             case 20:

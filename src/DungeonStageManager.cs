@@ -39,7 +39,6 @@ public class DungeonStageManager : StageManager {
     Dungeon dungeon = SingletonResources<DataCenter>.Instance.DungeonManager.CurrentDungeon;
     // Spreads enemy strength from minStage over 10 steps: min 10, max 30, stage 6 gives 10 +
     // 20*5/10 = 20. The 10 is fixed, independent of dungeonStageCount.
-    int stage = dungeon.minStage + ((dungeon.maxStage - dungeon.minStage) * ((int)currentStage - 1)) / 10;
-    return stage;
+    return dungeon.minStage + ((dungeon.maxStage - dungeon.minStage) * ((int)currentStage - 1)) / 10;
   }
 }

@@ -925,7 +925,7 @@ public class GameController : MonoBehaviour {
 
     // Пройтись по подаркам
     foreach (Response.Gift responseGift in responseGifts) {
-      Gift gift = new Gift ((E_GiftCurrency)responseGift.currency, responseGift.value);
+      Gift gift = new Gift (responseGift.currency, responseGift.value);
 
       // Окно о получении игрового подарка
       GiftWindow giftWindow = WindowManager.Instance.GetWindow<GiftWindow>();
@@ -1792,7 +1792,7 @@ public class GameController : MonoBehaviour {
 		// Изменить переменные
     SingletonResources<DataCenter>.Instance.IsPauseBoss = true;
     SingletonResources<DataCenter>.Instance.IsFailBoss = true;
-    SingletonResources<DataCenter>.Instance.FailEnemyCount = (int)SingletonScriptableObject<GameConfig>.Instance.failEnemyCount;
+    SingletonResources<DataCenter>.Instance.FailEnemyCount = SingletonScriptableObject<GameConfig>.Instance.failEnemyCount;
 		
 		// Скрыть противника
     SingletonResources<DataCenter>.Instance.CurrentEnemy.Hide ();
@@ -1924,7 +1924,7 @@ public class GameController : MonoBehaviour {
       // Обновить данные активных скилов
       SingletonResources<DataCenter>.Instance.UpdateData (E_EffectType.ActiveSkill, id);
       
-      ChangeGold (-(double)price);
+      ChangeGold (-price);
       
       return true;
     }
@@ -2746,8 +2746,8 @@ public class GameController : MonoBehaviour {
     // The largest threshold reached is kept. With thresholds 3600, 7200 and 14400 and 9000 s
     // offline, 7200 is used, and below the first threshold there is no bonus.
     for (int i = 0; i < SingletonScriptableObject<GameConfig>.Instance.notificationOfflineBonusTimes.Length; i++) {
-      if (offlineTimeInSeconds >= (int)SingletonScriptableObject<GameConfig>.Instance.notificationOfflineBonusTimes[i]) {
-        notificationOfflineBonusTime = (int)SingletonScriptableObject<GameConfig>.Instance.notificationOfflineBonusTimes[i];
+      if (offlineTimeInSeconds >= SingletonScriptableObject<GameConfig>.Instance.notificationOfflineBonusTimes[i]) {
+        notificationOfflineBonusTime = SingletonScriptableObject<GameConfig>.Instance.notificationOfflineBonusTimes[i];
       }
     }
 
@@ -2756,7 +2756,7 @@ public class GameController : MonoBehaviour {
       // Вычислить награду за офлайн
       DataCenter.OfflineBonusGold = SingletonResources<DataCenter>.Instance.CalculateOfflineBonus (offlineTimeInSeconds);
 
-      Debug.Log ("CheckOfflineBonus gold: " + ((double)DataCenter.OfflineBonusGold).ToDecimalDisplay () + " time: " + offlineTimeInSeconds);
+      Debug.Log ("CheckOfflineBonus gold: " + DataCenter.OfflineBonusGold.ToDecimalDisplay () + " time: " + offlineTimeInSeconds);
 
       return true;
     }

@@ -397,7 +397,7 @@ public class InterfaceController : MonoBehaviour
             Debug.Log(stars);
             window.Hide();
             User.RateApp = stars;
-            GameAnalyticsSDK.GameAnalytics.NewDesignEvent("rateApp:stars", (float)stars);
+            GameAnalyticsSDK.GameAnalytics.NewDesignEvent("rateApp:stars", stars);
             // Ratings of 3 and above open the store reviews page; pause ads are switched off first
             // so leaving the app for the store does not trigger one.
             if (stars >= 3)

@@ -160,8 +160,7 @@ public class Localization : MonoBehaviour
 
         // The localized value is a Resources path. If no asset is found at that path,
         // Resources.Load returns null.
-        Sprite result = Resources.Load<Sprite>(Get(key));
-        return result;
+        return Resources.Load<Sprite>(Get(key));
     }
 
 	public Texture GetTexture(string key)
@@ -171,7 +170,6 @@ public class Localization : MonoBehaviour
 			return null;
 		}
 
-		Texture result = Resources.Load<Texture>(Get(key));
-		return result;
+		return Resources.Load<Texture>(Get(key));
 	}
 }

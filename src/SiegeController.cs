@@ -294,8 +294,6 @@ public class SiegeController : SingletonMonoBehaviour<SiegeController>
 	// 몬스터가 사망했습니다.
 	void OnEnemyDead()
 	{
-		Enemy enemy = DataCenter.Instance.CurrentEnemy;
-
 		uiEnemyInfoView.Hide();
 	}
 
@@ -363,8 +361,7 @@ public class SiegeController : SingletonMonoBehaviour<SiegeController>
 			// score as 100000.
 			int leadingDigit = Mathf.RoundToInt((float)(number / System.Math.Pow(10, exponent)));
 
-            float result = exponent + (leadingDigit / 10.0f);
-			return result;
+			return exponent + (leadingDigit / 10.0f);
         }
 
 		return 0;

@@ -52,7 +52,7 @@ public class UiArtifactCell : UiScrollCell
             // A levelMax of -1 means there is no level cap.
             if (artifact.levelMax == -1 || artifact.Level < artifact.levelMax)
             {
-                long price = GameConfig.Instance.GetArtifactUpgradePrice((int)artifact.Level, artifact.costCoX, artifact.costCoY);
+                long price = GameConfig.Instance.GetArtifactUpgradePrice(artifact.Level, artifact.costCoX, artifact.costCoY);
 
                 priceText.text = price.ToDecimalDisplay();
                 upgradeButton.interactable = DataCenter.Instance.Fragments >= price;

@@ -33,11 +33,10 @@ public class UiInviteFriendCell : MonoBehaviour
         // StartCoroutine fails on an inactive object, so an inactive cell simply keeps no icon.
         if (!string.IsNullOrEmpty(iconUrl) && gameObject.activeInHierarchy)
         {
-            Action<Texture2D> action = (Texture2D texture2D) =>
+            StartCoroutine(CacheManager.Instance.LoadTexture2D(iconUrl, (Texture2D texture2D) =>
             {
                 iconRawImage.texture = texture2D;
-            };
-            StartCoroutine(CacheManager.Instance.LoadTexture2D(iconUrl, action));
+            }));
         }
     }
 
